@@ -213,11 +213,11 @@ namespace MaintenanceTool
                 string str2 = "Excepts " + str;
                 string localPath = "/home/master/master2pc/Logs/" + str2;
                 SplashScreen.UpdateAction("Downloading logs: " + str2);
-                sftpClient.DownloadFile(localPath, path, @"\Logs\" + str2);
+                sftpClient.DownloadFile(localPath, path, "/Logs/" + str2);
                 str2 = "Logs " + str;
                 localPath = "/home/master/master2pc/Logs/" + str2;
                 SplashScreen.UpdateAction("Downloading logs: " + str2);
-                sftpClient.DownloadFile(localPath, path, @"\Logs\" + str2);
+                sftpClient.DownloadFile(localPath, path, "/Logs/" + str2);
             }
             sftpClient.Close();
         }
@@ -232,7 +232,7 @@ namespace MaintenanceTool
                 blePacket = (int)this.blePacket.Value,
                 vmsPacket = (int)this.vmsPacket.Value,
                 vmssortiePacket = (int)this.vmssortiePacket.Value,
-                zalnorioPacket = (int)this.zalnorioPacket.Value,
+                afalinkPacket = (int)this.zalnorioPacket.Value,
                 fcsensorPacket = (int)this.fcsensorPacket.Value,
                 calibrationRetry = (int)this.calibrationRetry.Value,
                 minLine = (int)this.numericUpDown_scanLineMin.Value,
@@ -594,6 +594,7 @@ namespace MaintenanceTool
             this.comboBox_Connection.Name = "comboBox_Connection";
             this.comboBox_Connection.Size = new Size(0x121, 0x18);
             this.comboBox_Connection.TabIndex = 0;
+            this.comboBox_Connection.SelectedIndexChanged += new EventHandler(this.comboBox_Connection_SelectedIndexChanged);
             this.groupBox1.Controls.Add(this.textBox_scanDatabasePassword);
             this.groupBox1.Controls.Add(this.label16);
             this.groupBox1.Controls.Add(this.textBox_scanDatabaseUser);
@@ -675,6 +676,7 @@ namespace MaintenanceTool
             this.textBox_scanDatabaseIP.Size = new Size(0x8f, 0x16);
             this.textBox_scanDatabaseIP.TabIndex = 1;
             this.textBox_scanDatabaseIP.TextAlign = HorizontalAlignment.Center;
+            this.textBox_scanDatabaseIP.KeyPress += new KeyPressEventHandler(this.textBox_IP_Filter);
             this.label2.AutoSize = true;
             this.label2.Location = new Point(8, 0x25);
             this.label2.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
@@ -732,6 +734,7 @@ namespace MaintenanceTool
             this.textBox_scanTcpIP.Size = new Size(0x8f, 0x16);
             this.textBox_scanTcpIP.TabIndex = 1;
             this.textBox_scanTcpIP.TextAlign = HorizontalAlignment.Center;
+            this.textBox_scanTcpIP.KeyPress += new KeyPressEventHandler(this.textBox_IP_Filter);
             this.label1.AutoSize = true;
             this.label1.Location = new Point(8, 0x25);
             this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
@@ -771,6 +774,7 @@ namespace MaintenanceTool
             this.comboBox_Speed.Name = "comboBox_Speed";
             this.comboBox_Speed.Size = new Size(0xd3, 0x18);
             this.comboBox_Speed.TabIndex = 1;
+            this.comboBox_Speed.SelectedIndexChanged += new EventHandler(this.comboBox_Speed_SelectedIndexChanged);
             this.groupBox7.Controls.Add(this.calibrationRetry);
             this.groupBox7.Controls.Add(this.label13);
             this.groupBox7.Controls.Add(this.numericUpDown_packetTimeout);

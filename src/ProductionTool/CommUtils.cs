@@ -463,7 +463,7 @@ namespace ProductionTool
         /// Drives an interactive shell so a command that prompts for a password (such as sudo) can
         /// be answered with the same password.
         /// </summary>
-        public static string RunSshCommand(string ipAddress, string password, string command, bool useKey)
+        public static string RunSshCommand(string ipAddress, string password, string command, bool useKey = false)
         {
             string result = "";
             try

@@ -81,14 +81,14 @@ namespace ProductionTool
             string dir2 = "";
             if (chkSystem.Checked)
             {
-                dir2 = dir + @"\system";
+                dir2 = dir + @"/system";
                 if (!Directory.Exists(dir2)) { Directory.CreateDirectory(dir2); };
 
                 addTextLog("Download latest System update ...");
                 string tmpUrl = txtSystemUrl.Text;
                 if (!tmpUrl.EndsWith("/")) { tmpUrl += "/"; };
                 tmpUrl = tmpUrl + "update.zip";
-                string tmpPath = dir2 + @"\update.zip";
+                string tmpPath = dir2 + @"/update.zip";
                 CommUtils.DownloadFile(tmpUrl, tmpPath, txtProxy.Text);
 
                 if (File.Exists(tmpPath))
@@ -111,12 +111,12 @@ namespace ProductionTool
                 string baseUrl = txtRemoteUrl.Text;
                 if (!baseUrl.EndsWith("/")) { baseUrl += "/"; };
                 string tmpUrl = baseUrl + "appstore.xml";
-                string tmpPath = dir + @"\appstore.xml";
+                string tmpPath = dir + @"/appstore.xml";
 
                 CommUtils.DownloadFile(tmpUrl, tmpPath, txtProxy.Text);
 
                 string tmpUrl2 = baseUrl + "Remote.tar";
-                string tmpPath2 = dir + @"\Remote.tar";
+                string tmpPath2 = dir + @"/Remote.tar";
 
                 CommUtils.DownloadFile(tmpUrl2, tmpPath2, txtProxy.Text);
 
@@ -143,8 +143,8 @@ namespace ProductionTool
                 string dir2 = "";
                 if (chkSystem.Checked)
                 {
-                    dir2 = dir + @"\system";
-                    string tmpPath = dir2 + @"\update.zip";
+                    dir2 = dir + @"/system";
+                    string tmpPath = dir2 + @"/update.zip";
 
                     if (File.Exists(tmpPath))
                     {
@@ -171,8 +171,8 @@ namespace ProductionTool
                         supervConfig = supervConfig + "environment=ASPNETCORE__ENVIRONMENT=Production" + Environment.NewLine;
                         supervConfig = supervConfig + "stopsignal=INT" + Environment.NewLine;
 
-                        File.WriteAllText(dir2 + @"\pinApps-System.conf", supervConfig);
-                        CommUtils.SftpUploadFile(ipAddress, dir2 + @"\pinApps-System.conf", "/var/tmp/pinApps-System.conf");
+                        File.WriteAllText(dir2 + @"/pinApps-System.conf", supervConfig);
+                        CommUtils.SftpUploadFile(ipAddress, dir2 + @"/pinApps-System.conf", "/var/tmp/pinApps-System.conf");
                         CommUtils.RunSshCommand(ipAddress, CommUtils.sshPass, "sudo cp /var/tmp/pinApps-System.conf /etc/supervisor/conf.d/pinApps-System.conf");
                         CommUtils.RunSshCommand(ipAddress, CommUtils.sshPass, "sudo chmod +x /usr/local/pinApps/system/Solberix.Application.Web.pinApps.System");
 
@@ -184,8 +184,8 @@ namespace ProductionTool
                 }
                 if (chkRemote.Checked)
                 {
-                    string tmpPath = dir + @"\appstore.xml";
-                    string tmpPath2 = dir + @"\Remote.tar";
+                    string tmpPath = dir + @"/appstore.xml";
+                    string tmpPath2 = dir + @"/Remote.tar";
                     if (File.Exists(tmpPath2))
                     {
                         addTextLog("Upload Remote update " + ipAddress + "...");
@@ -393,7 +393,7 @@ namespace ProductionTool
 
         private void lnkMigHint_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            System.Diagnostics.Process.Start("notepad.exe", Application.StartupPath + @"\migration.txt");
+            System.Diagnostics.Process.Start("notepad.exe", Application.StartupPath + @"/migration.txt");
         }
 
         private void btnMigCheckSource_Click(object sender, EventArgs e)
@@ -436,7 +436,7 @@ namespace ProductionTool
             addTextLog("Start migration...");
             string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
             addTextLog("Migrate REMOTE...");
-            string tmpFile = dir + @"\remote.sqlite";
+            string tmpFile = dir + @"/remote.sqlite";
             CommUtils.SftpDownloadFile(txtMigSourceIP.Text, "/usr/local/pinOS/Docker/mount/remote/remote.sqlite", tmpFile);
             CommUtils.SftpUploadFile(txtMigDestIP.Text, tmpFile, "/tmp/remote.sqlite");
             CommUtils.RunSshCommand(txtMigDestIP.Text, CommUtils.sshPass, "sudo mv /tmp/remote.sqlite /usr/local/pinOS/Docker/mount/remote/remote.sqlite");

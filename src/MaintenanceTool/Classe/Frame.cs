@@ -192,14 +192,16 @@ namespace MaintenanceTool.Classe
             return Tuple.Create(command.ToArray(), frameR.ToArray()) ;
         }
         /// <summary>
-        /// Unlike Vms_Version, the id is used unchanged here and no reply prefix is returned.
+        /// Unlike Vms_Version, the id is used unchanged here. The reply prefix echoes 0x07 and the
+        /// id, then 0x43 and 0x21, as for the other signs.
         /// </summary>
-        public static byte[] VmsSortie_Version(int id)
+        public static Tuple<byte[], byte[]> VmsSortie_Version(int id)
         {
             var idstr = id.ToString("X");
                         byte[] crc_16 = Crc16.ComputeChecksum(new byte[] { 0x43, 0x21, 0x07, Convert.ToByte(idstr, 16), 0x74 });
             var command = new List<byte> { 0xab, 0x43, 0x21, 0x07, Convert.ToByte(idstr, 16), 0x74, crc_16[0], crc_16[1], 0xac };
-            return command.ToArray();
+            var frameR = new byte[] { 171, 7, Convert.ToByte(idstr, 16), 0x43, 0x21 };
+            return Tuple.Create(command.ToArray(), frameR.ToArray());
         }
         public static Tuple<byte[], byte[]> Sensor_Calibration (int id)
         {

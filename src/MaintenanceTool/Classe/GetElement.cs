@@ -58,6 +58,9 @@ namespace MaintenanceTool.Classe
             SplashScreen.UpdateAction("Retrieving ble");
             FillBle(parking, elementData);
 
+            SplashScreen.UpdateAction("Retrieving vms sortie");
+            FillVmsSortie(parking, elementData);
+
             mysql.Close();
         }
 
@@ -311,6 +314,40 @@ namespace MaintenanceTool.Classe
                         ble.savePacket = data.blePacket;
                         ble.packet = data.blePacket;
                         concentrator.ble.Add(ble);
+                    }
+                    reader.Close();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Exit signs come from cfgvmssorties, the table GetEquipmentFromDatabase.GetSortie reads.
+        /// </summary>
+        public void FillVmsSortie(Parking parking, ElementData data)
+        {
+            foreach (ComLine comLine in parking.comLine)
+            {
+                foreach (Concentrator concentrator in comLine.concentrator)
+                {
+                    MySqlDataReader reader = mysql.Query("SELECT VmsSortie, PosX, PosY, SizeX, SizeY, Rotation, Level from cfgvmssorties WHERE Master = @master and Concentrator = @concentrator",
+                        new MySqlParameter("@master", comLine.id), new MySqlParameter("@concentrator", concentrator.id));
+                    if (reader == null) return;
+
+                    while (reader.Read())
+                    {
+                        VmsSortie vmsSortie = new VmsSortie();
+                        vmsSortie.id = short.Parse(reader["VmsSortie"].ToString());
+                        vmsSortie.comLine = comLine;
+                        vmsSortie.concentrator = concentrator;
+                        vmsSortie.packet = data.vmssortiePacket;
+                        vmsSortie.savePacket = data.vmssortiePacket;
+                        vmsSortie.posX = float.Parse(reader["PosX"].ToString());
+                        vmsSortie.posY = float.Parse(reader["PosY"].ToString());
+                        vmsSortie.sizeX = float.Parse(reader["SizeX"].ToString());
+                        vmsSortie.sizeY = float.Parse(reader["SizeY"].ToString());
+                        vmsSortie.rotation = int.Parse(reader["Rotation"].ToString());
+                        vmsSortie.level = int.Parse(reader["Level"].ToString());
+                        concentrator.vmsSortie.Add(vmsSortie);
                     }
                     reader.Close();
                 }

@@ -58,7 +58,7 @@ namespace MaintenanceTool.Classe
         /// </summary>
         public static void SaveSensorJson(Parking parking, string path)
         {
-            string j = path + "\\planes";
+            string j = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             foreach (ComLine comLine in parking.comLine)
@@ -96,7 +96,7 @@ namespace MaintenanceTool.Classe
             }
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "\\sensors.json", FileMode.Create))
+            using (FileStream fs = new FileStream(j + "/sensors.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -106,7 +106,7 @@ namespace MaintenanceTool.Classe
         }
         public static void SaveVmsJson(Parking parking, string path)
         {
-            string j = path + "\\planes";
+            string j = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             foreach (ComLine comLine in parking.comLine)
@@ -136,7 +136,7 @@ namespace MaintenanceTool.Classe
             }
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "\\vms.json", FileMode.Create))
+            using (FileStream fs = new FileStream(j + "/vms.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -151,7 +151,7 @@ namespace MaintenanceTool.Classe
         /// </summary>
         public static void SaveVmsAssignationJson(MySQL mysql, string path)
         {
-            string j = path + "\\planes";
+            string j = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             if (mysql.Open() == false)
@@ -180,7 +180,7 @@ namespace MaintenanceTool.Classe
             mysql.Close();
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "\\vmsassignation.json", FileMode.Create))
+            using (FileStream fs = new FileStream(j + "/vmsassignation.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -196,7 +196,7 @@ namespace MaintenanceTool.Classe
         /// </summary>
         public static void SavePlanes(Parking parking, MySQL mysql, string path)
         {
-            path += "\\planes";
+            path += "/planes";
             mysql.Open();
             MySql.Data.MySqlClient.MySqlDataReader reader = mysql.Query("SELECT t1.zoneid as id, t1.DataWmf AS plane, t2.Name as Name from cfgplanes t1, zonesstate t2 WHERE t1.zoneid = t2.zone");
             if (reader == null)
@@ -206,7 +206,7 @@ namespace MaintenanceTool.Classe
             {
                 long nexByte;
 
-                string imgName = "\\planes_" + reader["id"];
+                string imgName = "/planes_" + reader["id"];
                 SplashScreen.UpdateAction("Downloading plane level: " + reader["id"]);
                 //Sauvegarde de fichier dans une variable 
                 FileStream fs = new FileStream(path + imgName + ".wmf", FileMode.OpenOrCreate, FileAccess.ReadWrite);
@@ -300,8 +300,8 @@ namespace MaintenanceTool.Classe
                 }
                 name += "_" + parking.technicien + "_" + parking.name + "_" + DateTime.Now.Hour.ToString("D2") + "H" + DateTime.Now.Minute.ToString("D2");
                 Directory.CreateDirectory(name);
-                Directory.CreateDirectory(name + "\\planes");
-                Directory.CreateDirectory(name + "\\Logs");
+                Directory.CreateDirectory(name + "/planes");
+                Directory.CreateDirectory(name + "/Logs");
                 return name;
             }
             catch (Exception)

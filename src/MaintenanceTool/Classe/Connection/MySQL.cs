@@ -82,7 +82,7 @@ namespace MaintenanceTool.Classe.Connection
             }
         }
 
-        public MySqlDataReader Query(string query)
+        public MySqlDataReader Query(string query, params MySqlParameter[] parameters)
         {
             try
             {
@@ -90,6 +90,7 @@ namespace MaintenanceTool.Classe.Connection
                 // Int32.MaxValue seconds leaves a query without any practical time limit.
                 command.CommandTimeout = System.Int32.MaxValue;
                 command.CommandText = query;
+                command.Parameters.AddRange(parameters);
                 // The caller must close the reader, because the connection cannot run another
                 // command while it is open. Any failure returns null.
                 return command.ExecuteReader();

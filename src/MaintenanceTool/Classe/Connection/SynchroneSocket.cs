@@ -91,7 +91,7 @@ namespace MaintenanceTool.Classe.Connection
                 // Year is padded to four digits and month and day to two, giving one file per day;
                 // the Logs folder must already exist or AppendAllText throws.
                 string fileName = "Packets_" + DateTime.Now.Date.Year.ToString("D4") + DateTime.Now.Date.Month.ToString("D2") + DateTime.Now.Date.Day.ToString("D2") + ".txt";
-                string pathFile = "Logs\\" + fileName;
+                string pathFile = "Logs/" + fileName;
 
                 File.AppendAllText(pathFile, DateTime.Now.ToString() + " - " + direction + message + Environment.NewLine);
             }

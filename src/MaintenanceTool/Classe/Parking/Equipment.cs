@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace MaintenanceTool.Classe.Parking
+namespace MaintenanceTool.Classe
 {
     /// <summary>
     /// One device on a line. Position and address are filled according to the constructor used, and

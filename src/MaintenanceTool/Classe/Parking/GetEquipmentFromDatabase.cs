@@ -1,9 +1,8 @@
 using System;
 using MaintenanceTool.Classe.Connection;
 using MySql.Data.MySqlClient;
-using MaintenanceTool.Classe.Interfaces;
 
-namespace MaintenanceTool.Classe.Parking
+namespace MaintenanceTool.Classe
 {
     /// <summary>
     /// Loads configured devices from the site database into parkingInformation.equipment, each
@@ -236,7 +235,7 @@ namespace MaintenanceTool.Classe.Parking
                 int rotation = int.Parse(reader["Rotation"].ToString());
                 int level = int.Parse(reader["Level"].ToString());
                 bool isValroTor = true;
-                Tuple<byte[], byte[]> frameVersion = Frame.Zalnorio_Version(fullcontrol);
+                Tuple<byte[], byte[]> frameVersion = Frame.Afalink_Version(fullcontrol);
 
                 Equipment equipment = new Equipment(Equipment.Type.Zalnorio,
                     posX,

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace MaintenanceTool.Classe.Parking
+namespace MaintenanceTool.Classe
 {
     /// <summary>
     /// Shared state for one scan: the device list and plans filled from the database, plus the

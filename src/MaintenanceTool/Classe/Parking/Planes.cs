@@ -1,4 +1,4 @@
-namespace MaintenanceTool.Classe.Parking
+namespace MaintenanceTool.Classe
 {
     /// <summary>
     /// One floor plan downloaded by SavePlanes; scale is set there for the 1200-pixel-wide PNG it

@@ -166,9 +166,9 @@ namespace MaintenanceTool.Classe.Utility
 
             foreach (ComLine comLine in element.comLine)
             {
-                // Only lines with isValrotor set are counted. Devices on other lines appear
+                // Only lines with isAfapark set are counted. Devices on other lines appear
                 // neither in the totals nor in the bar.
-                if (comLine.isValrotor)
+                if (comLine.isAfapark)
                 {
 
                     foreach (Concentrator concentrator in comLine.concentrator)
@@ -235,7 +235,7 @@ namespace MaintenanceTool.Classe.Utility
                                 vmsSortieWarning++;
                             }
                         }
-                        foreach (Zalnorio zalnorio in concentrator.zalnorio)
+                        foreach (Afalink zalnorio in concentrator.afalink)
                         {
                             zalnorioTotal++;
                             if (zalnorio.error)
@@ -978,8 +978,8 @@ namespace MaintenanceTool.Classe.Utility
             // The same rule applies again. The three variables are assigned without var, which
             // makes them globals that planeCanvas-report.js can read.
             stringBuilder.AppendLine("vmsAssignation =");
-            if(File.Exists(path + "/planes/vmsAssignation.json")){
-                stringBuilder.AppendLine(File.ReadAllText(path + "/planes/vmsAssignation.json"));
+            if(File.Exists(path + "/planes/vmsassignation.json")){
+                stringBuilder.AppendLine(File.ReadAllText(path + "/planes/vmsassignation.json"));
             }
             else {
                 stringBuilder.AppendLine("null");
@@ -1082,28 +1082,28 @@ namespace MaintenanceTool.Classe.Utility
 
             // CreateDirectory does nothing when the folder already exists. The css and script
             // folders must exist before the FileStreams below open files in them.
-            Directory.CreateDirectory(path + @"\ressources");
-            Directory.CreateDirectory(path + @"\ressources\css");
-            Directory.CreateDirectory(path + @"\ressources\script");
+            Directory.CreateDirectory(path + @"/ressources");
+            Directory.CreateDirectory(path + @"/ressources/css");
+            Directory.CreateDirectory(path + @"/ressources/script");
             // This list must cover every file referenced by the link and script tags in
             // Build_Header, Build_ReportScript and Build_MapScript. The page loads them through
             // "./ressources/..." relative to output.html, so a missing entry leaves that asset
             // unresolved in the saved report.
             String[] script = {
-                @"\ressources\css\bootstrap.min.css",
-                @"\ressources\css\dataTables.bootstrap4.min.css",
-                @"\ressources\css\bootstrap-select.min.css",
-                @"\ressources\script\bootstrap-select.min.js",
-                @"\ressources\script\bootstrap.min.js",
-                @"\ressources\script\planeCanvas-report.js",
-                @"\ressources\script\dataTables.bootstrap4.min.js",
-                @"\ressources\script\jquery.dataTables.min.js",
-                @"\ressources\script\jquery-3.3.1.min.js",
-                @"\ressources\script\popper.min.js",
+                @"/ressources/css/bootstrap.min.css",
+                @"/ressources/css/dataTables.bootstrap4.min.css",
+                @"/ressources/css/bootstrap-select.min.css",
+                @"/ressources/script/bootstrap-select.min.js",
+                @"/ressources/script/bootstrap.min.js",
+                @"/ressources/script/planeCanvas-report.js",
+                @"/ressources/script/dataTables.bootstrap4.min.js",
+                @"/ressources/script/jquery.dataTables.min.js",
+                @"/ressources/script/jquery-3.3.1.min.js",
+                @"/ressources/script/popper.min.js",
             };
 
 
-            using (FileStream fs = new FileStream(path + @"\output.html", FileMode.Create))
+            using (FileStream fs = new FileStream(path + @"/output.html", FileMode.Create))
             {
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                 {
