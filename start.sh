@@ -10,7 +10,7 @@ case "$1" in
 esac
 ./build.sh build
 stubs/standins.sh start
-trap 'stubs/standins.sh stop' EXIT
+trap "$PWD/stubs/standins.sh stop" EXIT
 export PATH="$PWD/stubs/Notepad:$PATH"
 cd "src/$1/bin/Debug/net48"
 if [ -n "$DISPLAY" ]; then

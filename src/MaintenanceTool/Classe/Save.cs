@@ -53,7 +53,7 @@ namespace MaintenanceTool.Classe
         }
 
         /// <summary>
-        /// Writes planes\sensors.json by hand. Every object ends with "},", including the last one
+        /// Writes planes/sensors.json by hand. Every object ends with "},", including the last one
         /// before "]".
         /// </summary>
         public static void SaveSensorJson(Parking parking, string path)

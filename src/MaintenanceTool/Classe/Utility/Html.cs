@@ -1120,7 +1120,7 @@ namespace MaintenanceTool.Classe.Utility
                     using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                     {
                         // Each asset is read from the same relative path under the process's
-                        // current directory, for example ".\ressources\css\bootstrap.min.css". The
+                        // current directory, for example "./ressources/css/bootstrap.min.css". The
                         // file must exist there when Save runs, and it is rewritten as UTF-8 text
                         // under the report folder.
                         String curDir = "." + file;
