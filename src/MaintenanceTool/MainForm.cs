@@ -1116,6 +1116,7 @@ namespace MaintenanceTool
                     SFTP client = new SFTP(this.textBox_scanTcpIP.Text, int.Parse(this.textBox_scanSshPort.Text), "master", this.textBox_scanTcpPassword.Text);
                     if (!client.Connect())
                     {
+                        SplashScreen.CloseForm();
                         base.Invoke(new Action(() =>
                         {
                             this.WindowState = FormWindowState.Normal;

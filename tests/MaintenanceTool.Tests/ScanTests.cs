@@ -104,6 +104,7 @@ namespace MaintenanceTool.Tests
             var html = File.ReadAllText(In("output.html"));
             Assert.Contains("<td class=\"bg-danger\">150</td>", html);
             Assert.Contains("<td class=\"bg-warning\">3</td>", html);
+            Assert.Matches("<h3 class=\"text-secondary\">" + DateTime.Now.ToString("yyyy-MM-dd") + " \\d{2}:\\d{2}:\\d{2}</h3>", html);
             Assert.Equal(File.ReadAllText("ressources/script/popper.min.js").Trim(), File.ReadAllText(In("ressources/script/popper.min.js")).Trim());
             Assert.True(new FileInfo(In("ressources/css/bootstrap.min.css")).Length > 1000);
         }

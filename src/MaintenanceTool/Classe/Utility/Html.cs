@@ -97,7 +97,7 @@ namespace MaintenanceTool.Classe.Utility
             stringBuilder.AppendLine("<div class=\"row\">");
             stringBuilder.AppendLine("<div class=\"page-header mt-5 mb-3\">");
             stringBuilder.AppendLine("<h1 class=\"text-primary\">" + this.parkingName + " - Master " + this.parkingVersion + "</h1>");
-            stringBuilder.AppendLine("<h3 class=\"text-secondary\">2018-07-27 10:30:32</h3>");
+            stringBuilder.AppendLine("<h3 class=\"text-secondary\">" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "</h3>");
             stringBuilder.AppendLine("</div>");
             stringBuilder.AppendLine("</div>");
             stringBuilder.AppendLine("</div>");
