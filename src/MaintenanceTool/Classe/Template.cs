@@ -30,7 +30,7 @@ namespace MaintenanceTool.Classe
         public bool warning;
 
         /// <summary>
-        /// Polls the version frame packet times, as Sensor does: it gives up after 10 losses
+        /// Polls the version frame packet times, as Sensor and Vms do: it gives up after 10 losses
         /// with no success, and only the first good reply sets the version.
         /// </summary>
         protected void Poll(SynchroneSocket socket, Tuple<byte[], byte[]> frame, int baudrate, string toFind)

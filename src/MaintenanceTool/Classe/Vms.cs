@@ -13,7 +13,28 @@ namespace MaintenanceTool.Classe
 
         public void Communication(SynchroneSocket socket)
         {
-            Poll(socket, Frame.Vms_Version(id), 57600, "TC");
+            packetLose = 0;
+            packet = savePacket;
+            for (int i = 0; i < packet; i++)
+            {
+                if ((packetLose == 10) && (packetOk == 0))
+                {
+                    packet = packetLose;
+                    break;
+                }
+                var rcv = Packet.SendPacket(socket, Frame.Vms_Version(id).Item1, Frame.Vms_Version(id).Item2, 57600);
+                if (rcv != null && rcv.Item1)
+                {
+                    packetOk++;
+                    // Only the "TC" filter is applied to the version reply.
+                    if (version == "NULL") version = Frame.Remove_Bad_Chars(rcv.Item2, "TC");
+                }
+                else
+                {
+                    packetLose++;
+                }
+            }
+            UpdateRow();
         }
     }
 }
