@@ -176,9 +176,12 @@ namespace ProductionTool
                             client.CreateDirectory(remoteSubDirectory);
                         }
                         client.ChangeDirectory(remoteSubDirectory);
-                        // The recursive call's bool result is ignored; a failure in a subfolder
-                        // shows its own message and the parent still returns true.
-                        UploadDirectory(client, file.FullName, remotePath + "/" + file.Name);
+                        // A failure in a subfolder shows its own message and makes the parent
+                        // return false as well.
+                        if (!UploadDirectory(client, file.FullName, remotePath + "/" + file.Name))
+                        {
+                            return result;
+                        }
                     }
                     else
                     {
@@ -526,16 +529,22 @@ namespace ProductionTool
             try
             {
                 FtpWebRequest reqFTP;
-                reqFTP = (FtpWebRequest)WebRequest.Create(downloadFtpFullPath);
-                reqFTP.KeepAlive = true;
-                reqFTP.UsePassive = true;
-                reqFTP.UseBinary = true;
-                reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
-                reqFTP.Credentials = new NetworkCredential(ftpUserName, ftpUserPass);
+                // An http or https repository gives an HttpWebRequest; the FTP settings apply
+                // only to an ftp URL.
+                WebRequest request = WebRequest.Create(downloadFtpFullPath);
+                reqFTP = request as FtpWebRequest;
+                if (reqFTP != null)
+                {
+                    reqFTP.KeepAlive = true;
+                    reqFTP.UsePassive = true;
+                    reqFTP.UseBinary = true;
+                    reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;
+                }
+                request.Credentials = new NetworkCredential(ftpUserName, ftpUserPass);
 
                 // Any failure, including a missing file or bad credentials, returns an empty
                 // string.
-                using (FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse())
+                using (WebResponse response = request.GetResponse())
                 using (Stream stream = response.GetResponseStream())
                 using (StreamReader reader = new StreamReader(stream))
                 {
@@ -656,17 +665,14 @@ namespace ProductionTool
         {
             int result = -1;
 
-            // With a verbatim string the doubled backslash stays literal, giving
-            // "Temp\\status.txt"; the local Temp folder must already exist for the download to
-            // succeed.
-            string statusFilePath = AppDomain.CurrentDomain.BaseDirectory + @"Temp\\status.txt";
-            // If this download fails, a status.txt left from an earlier call may still be read
-            // below.
-            SftpDownloadFile(ipAddress, "/usr/local/pinUpdate/status.txt", statusFilePath);
+            // The local Temp folder must already exist for the download to succeed.
+            string statusFilePath = AppDomain.CurrentDomain.BaseDirectory + @"Temp/status.txt";
+            // Only a status.txt fetched by this call is read, not one left from an earlier call.
+            bool downloaded = SftpDownloadFile(ipAddress, "/usr/local/pinUpdate/status.txt", statusFilePath);
 
             try
             {
-                if (File.Exists(statusFilePath))
+                if (downloaded && File.Exists(statusFilePath))
                 {
                     string fileContent = File.ReadAllText(statusFilePath).Trim();
                     if (!String.IsNullOrWhiteSpace(fileContent))
@@ -693,7 +699,7 @@ namespace ProductionTool
                 webClient.DownloadProgressChanged += ProgressChanged;
 
                 Uri vUri;
-                if (urlAddress.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                if (urlAddress.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || urlAddress.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                     vUri = new Uri(urlAddress);
                 else
                     vUri = new Uri("http://" + urlAddress);
@@ -719,8 +725,8 @@ namespace ProductionTool
         }
 
         /// <summary>
-        /// Runs when the async download ends; failures that are not cancellations also reach the
-        /// "completed" message, since e.Error is not checked.
+        /// Runs when the async download ends; a cancellation or a failure is reported instead of
+        /// the "completed" message.
         /// </summary>
         private static void Completed(object sender, AsyncCompletedEventArgs e)
         {
@@ -729,6 +735,10 @@ namespace ProductionTool
             if (e.Cancelled)
             {
                 MessageBox.Show("Download has been canceled.");
+            }
+            else if (e.Error != null)
+            {
+                MessageBox.Show("Download failed: " + e.Error.Message);
             }
             else
             {

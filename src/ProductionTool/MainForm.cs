@@ -16,6 +16,7 @@ namespace ProductionTool
         private bool isPinBoxV2 = false;
         private bool isSourceEnabled = false;
         private bool isDestEnabled = false;
+        private bool isLicenseEnabled = false;
 
         public MainForm()
         {
@@ -59,7 +60,10 @@ namespace ProductionTool
                     isPinBoxV2 = CommUtils.SftpPathExists(ip, "/usr/local/pinOS/Docker/");
                     if (isPinBoxV2 == false)
                     {
+                        btnStart.Enabled = false;
                         MessageBox.Show("VM/Device not found: " + ip);
+                        btnCreate.Enabled = true;
+                        return;
                     }
 
                 }
@@ -79,17 +83,17 @@ namespace ProductionTool
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
             string dir2 = "";
-            if (chkSystem.Checked)
+            if (onUi(() => chkSystem.Checked))
             {
                 dir2 = dir + @"/system";
                 if (!Directory.Exists(dir2)) { Directory.CreateDirectory(dir2); };
 
                 addTextLog("Download latest System update ...");
-                string tmpUrl = txtSystemUrl.Text;
+                string tmpUrl = onUi(() => txtSystemUrl.Text);
                 if (!tmpUrl.EndsWith("/")) { tmpUrl += "/"; };
                 tmpUrl = tmpUrl + "update.zip";
                 string tmpPath = dir2 + @"/update.zip";
-                CommUtils.DownloadFile(tmpUrl, tmpPath, txtProxy.Text);
+                CommUtils.DownloadFile(tmpUrl, tmpPath, onUi(() => txtProxy.Text));
 
                 if (File.Exists(tmpPath))
                 {
@@ -103,25 +107,25 @@ namespace ProductionTool
 
             }
 
-            if (chkRemote.Checked)
+            if (onUi(() => chkRemote.Checked))
             {
                 if (!Directory.Exists(dir)) { Directory.CreateDirectory(dir); };
 
                 addTextLog("Download latest Remote update...");
-                string baseUrl = txtRemoteUrl.Text;
+                string baseUrl = onUi(() => txtRemoteUrl.Text);
                 if (!baseUrl.EndsWith("/")) { baseUrl += "/"; };
                 string tmpUrl = baseUrl + "appstore.xml";
                 string tmpPath = dir + @"/appstore.xml";
 
-                CommUtils.DownloadFile(tmpUrl, tmpPath, txtProxy.Text);
+                CommUtils.DownloadFile(tmpUrl, tmpPath, onUi(() => txtProxy.Text));
 
                 string tmpUrl2 = baseUrl + "Remote.tar";
                 string tmpPath2 = dir + @"/Remote.tar";
 
-                CommUtils.DownloadFile(tmpUrl2, tmpPath2, txtProxy.Text);
+                CommUtils.DownloadFile(tmpUrl2, tmpPath2, onUi(() => txtProxy.Text));
 
 
-                if (File.Exists(tmpPath2))
+                if (File.Exists(tmpPath) && File.Exists(tmpPath2))
                 {
                     addTextLog("Remote update downloaded...");
                 }
@@ -141,7 +145,7 @@ namespace ProductionTool
             {
                 string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
                 string dir2 = "";
-                if (chkSystem.Checked)
+                if (onUi(() => chkSystem.Checked))
                 {
                     dir2 = dir + @"/system";
                     string tmpPath = dir2 + @"/update.zip";
@@ -182,7 +186,7 @@ namespace ProductionTool
                         addTextLog("System Update successful!");
                     }
                 }
-                if (chkRemote.Checked)
+                if (onUi(() => chkRemote.Checked))
                 {
                     string tmpPath = dir + @"/appstore.xml";
                     string tmpPath2 = dir + @"/Remote.tar";
@@ -202,6 +206,7 @@ namespace ProductionTool
             catch (Exception e)
             {
                 MessageBox.Show("An unknown error happened: " + e.Message);
+                return Task.FromResult(false);
             }
 
             return Task.FromResult(true);
@@ -242,6 +247,15 @@ namespace ProductionTool
                 txtLog.ScrollToCaret();
 
             }, tkn, TaskCreationOptions.None, context);
+        }
+
+        /// <summary>
+        /// Reads a control value on the UI thread: btnStart_Click runs RunDownload and RunRescue
+        /// on a pool thread.
+        /// </summary>
+        private T onUi<T>(Func<T> read)
+        {
+            return InvokeRequired ? (T)Invoke(read) : read();
         }
 
         private void addTextLog2(string msg)
@@ -348,10 +362,13 @@ namespace ProductionTool
             foreach (var item in lstIP.Items)
             {
                 ip = item.ToString();
-                await Task.Run(async () => { await RunRescue(ip); });
+                await Task.Run(async () => { if (!await RunRescue(ip)) { result = false; } });
             }
 
-            MessageBox.Show("All updates successful!");
+            if (result)
+            {
+                MessageBox.Show("All updates successful!");
+            }
         }
 
         private void btnAdd_Click(object sender, EventArgs e)
@@ -437,7 +454,12 @@ namespace ProductionTool
             string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
             addTextLog("Migrate REMOTE...");
             string tmpFile = dir + @"/remote.sqlite";
-            CommUtils.SftpDownloadFile(txtMigSourceIP.Text, "/usr/local/pinOS/Docker/mount/remote/remote.sqlite", tmpFile);
+            // A failed download (shown by SftpDownloadFile) stops here, so an empty or earlier
+            // remote.sqlite is not moved over the destination's database.
+            if (!CommUtils.SftpDownloadFile(txtMigSourceIP.Text, "/usr/local/pinOS/Docker/mount/remote/remote.sqlite", tmpFile))
+            {
+                return;
+            }
             CommUtils.SftpUploadFile(txtMigDestIP.Text, tmpFile, "/tmp/remote.sqlite");
             CommUtils.RunSshCommand(txtMigDestIP.Text, CommUtils.sshPass, "sudo mv /tmp/remote.sqlite /usr/local/pinOS/Docker/mount/remote/remote.sqlite");
             addTextLog("Migration successfully finished!");
@@ -454,8 +476,8 @@ namespace ProductionTool
             }
 
             MessageBox.Show("A VM/Device has been found!");
-            isSourceEnabled = true;
-            if (isSourceEnabled == true)
+            isLicenseEnabled = true;
+            if (isLicenseEnabled == true)
             {
                 btnLicense.Enabled = true;
             }

@@ -131,9 +131,10 @@ namespace ProductionTool
         {
             bool isOk = false;
             FileErrors = new List<string>();
+            ZipStorer zip = null;
             try
             {
-                ZipStorer zip = ZipStorer.Open(file, FileAccess.Read);
+                zip = ZipStorer.Open(file, FileAccess.Read);
 
                 // Read the central directory collection
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
@@ -177,6 +178,8 @@ namespace ProductionTool
             catch (Exception exp) 
             {
                 FileErrors.Add(exp.Message);
+                // Releases the archive file when reading its central directory failed.
+                zip?.Close();
             }
 
             return isOk;

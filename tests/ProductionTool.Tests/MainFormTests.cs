@@ -97,6 +97,54 @@ namespace ProductionTool.Tests
         }
 
         [Fact]
+        public void RepositoryTextIsReadFromAnHttpRepository()
+        {
+            var saved = CommUtils.repoConfigPath;
+            CommUtils.repoConfigPath = Url;
+            try { Assert.Equal(File.ReadAllText(Path.Combine(Ui.Root, ".run/download/appstore.xml")), CommUtils.DownloadFtpText("", "", "", "appstore.xml")); }
+            finally { CommUtils.repoConfigPath = saved; }
+        }
+
+        [Fact]
+        public void UpdateStatusOfAnUnreachableDeviceIsNotTheEarlierOne()
+        {
+            var status = Ui.Device("127.0.0.1", "/usr/local/pinUpdate/status.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(status));
+            File.WriteAllText(status, "3\n");
+            try
+            {
+                using (Ui.Open())
+                {
+                    Assert.Equal(3, CommUtils.CheckUpdateStatus("127.0.0.1"));
+                    var result = 0;
+                    Assert.Single(Ui.Boxes(() => result = CommUtils.CheckUpdateStatus("127.0.0.9")));
+                    Assert.Equal(-1, result);
+                }
+            }
+            finally { File.Delete(status); }
+        }
+
+        [Fact]
+        public void AsyncDownloadReportsAFailedDownload()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                using (Ui.Open())
+                {
+                    var boxes = Ui.Boxes(() =>
+                    {
+                        CommUtils.DownloadFileAsync(Url + "/missing", file);
+                        for (var clock = Stopwatch.StartNew(); CommUtils.sw.IsRunning && clock.ElapsedMilliseconds < 10000; Thread.Sleep(20))
+                            Application.DoEvents();
+                    });
+                    Assert.StartsWith("Download failed: ", Assert.Single(boxes));
+                }
+            }
+            finally { File.Delete(file); }
+        }
+
+        [Fact]
         public void MigrationCopiesRemoteDatabaseOnceBothDevicesAreFound()
         {
             const string db = "/usr/local/pinOS/Docker/mount/remote/remote.sqlite";
@@ -116,6 +164,26 @@ namespace ProductionTool.Tests
                 Assert.Equal(File.ReadAllBytes(Ui.Device("127.0.0.1", db)), File.ReadAllBytes(Ui.Device("127.0.0.2", db)));
                 Assert.Contains("Migration successfully finished!", Ui.LogAfter(form, "Migration successfully finished!"));
             }
+        }
+
+        [Fact]
+        public void MigrationWithoutSourceDatabaseKeepsTheDestinationOne()
+        {
+            const string db = "/usr/local/pinOS/Docker/mount/remote/remote.sqlite";
+            var source = Ui.Device("127.0.0.1", db);
+            File.Move(source, source + ".away");
+            File.WriteAllText(Ui.Device("127.0.0.2", db), "destination");
+            try
+            {
+                using (var form = Ui.Open())
+                {
+                    form.Get<TextBox>("txtMigSourceIP").Text = "127.0.0.1";
+                    form.Get<TextBox>("txtMigDestIP").Text = "127.0.0.2";
+                    form.Press("btnMigStart_Click");
+                    Assert.Equal("destination", File.ReadAllText(Ui.Device("127.0.0.2", db)));
+                }
+            }
+            finally { File.Move(source + ".away", source); }
         }
 
         [Fact]
