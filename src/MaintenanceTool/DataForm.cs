@@ -204,14 +204,18 @@ namespace MaintenanceTool
 
                 int errors = this.Devices().Count(x => x.error);
                 int warnings = this.Devices().Count(x => !x.error && x.warning);
-                this.logRow.Cells[4].Value = "Done: " + errors + " error(s), " + warnings + " warning(s)";
-                this.logRow.Cells[4].Style.BackColor = errors > 0 ? Color.Red : (warnings > 0 ? Color.Orange : Color.LightGreen);
-                this.logRow.Cells[5].Value = this.parking.scanDelay.ToString(@"hh\:mm\:ss");
+                // The log row belongs to MainForm's grid, so it is changed on that grid's thread.
+                this.logRow.DataGridView.Invoke(new Action(() =>
+                {
+                    this.logRow.Cells[4].Value = "Done: " + errors + " error(s), " + warnings + " warning(s)";
+                    this.logRow.Cells[4].Style.BackColor = errors > 0 ? Color.Red : (warnings > 0 ? Color.Orange : Color.LightGreen);
+                    this.logRow.Cells[5].Value = this.parking.scanDelay.ToString(@"hh\:mm\:ss");
+                }));
                 this.Log("Scan finished in " + this.logRow.Cells[5].Value + ", saved in " + this.savePath, Color.Green);
             }
             catch (Exception ex)
             {
-                this.logRow.Cells[4].Value = "Failed";
+                this.logRow.DataGridView.Invoke(new Action(() => this.logRow.Cells[4].Value = "Failed"));
                 this.Log("Scan failed: " + ex.Message, Color.Red);
             }
             this.Set_Polling("-");

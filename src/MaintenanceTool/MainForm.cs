@@ -154,7 +154,8 @@ namespace MaintenanceTool
                 return true;
             }
             version = version.Replace(".", ",");
-            if (float.Parse(version.Replace(",", "."), CultureInfo.InvariantCulture) > this.version)
+            float newVersion;
+            if (float.TryParse(version.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out newVersion) && newVersion > this.version)
             {
                 Process.Start("AutoUpdater.exe", version);
                 SplashScreen.CloseForm();
@@ -1106,6 +1107,7 @@ namespace MaintenanceTool
 
         private void StartScan()
         {
+            string item = null;
             try
             {
                 Parking parking = new Parking();
@@ -1125,19 +1127,19 @@ namespace MaintenanceTool
                     else
                     {
                         client.Close();
-                        string item = this.textBox_scanTcpIP.Text;
+                        item = this.textBox_scanTcpIP.Text;
                         this.runningScan.Add(item);
                         DataGridViewRow row = new DataGridViewRow();
                         this.dataGridView_Log.Invoke(new Action(() =>
                         {
                             row = this.dataGridView_Log.Rows[this.dataGridView_Log.Rows.Add()];
+                            row.Cells[0].Value = parking.name;
+                            row.Cells[1].Value = this.textBox_scanTcpIP.Text;
+                            row.Cells[2].Value = DateTime.Now.Date.Year.ToString("D4") + "-" + DateTime.Now.Date.Month.ToString("D2") + "-" + DateTime.Now.Date.Day.ToString("D2");
+                            row.Cells[3].Value = DateTime.Now.Hour.ToString("D2") + ":" + DateTime.Now.Minute.ToString("D2") + ":" + DateTime.Now.Second.ToString("D2");
+                            row.Cells[4].Value = "Starting";
+                            row.Cells[4].Style.BackColor = Color.Red;
                         }));
-                        row.Cells[0].Value = parking.name;
-                        row.Cells[1].Value = this.textBox_scanTcpIP.Text;
-                        row.Cells[2].Value = DateTime.Now.Date.Year.ToString("D4") + "-" + DateTime.Now.Date.Month.ToString("D2") + "-" + DateTime.Now.Date.Day.ToString("D2");
-                        row.Cells[3].Value = DateTime.Now.Hour.ToString("D2") + ":" + DateTime.Now.Minute.ToString("D2") + ":" + DateTime.Now.Second.ToString("D2");
-                        row.Cells[4].Value = "Starting";
-                        row.Cells[4].Style.BackColor = Color.Red;
                         this.Fill_Parking_Object(parking);
                         if (parking != null)
                         {
@@ -1163,8 +1165,17 @@ namespace MaintenanceTool
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SplashScreen.CloseForm();
+                this.runningScan.Remove(item);
+                base.Invoke(new Action(() =>
+                {
+                    this.WindowState = FormWindowState.Normal;
+                }));
+                ShowException showException = new ShowException();
+                showException.AppendLine("Scan exception: " + ex.Message, Color.Red);
+                showException.ShowDialog();
             }
         }
 

@@ -94,5 +94,72 @@ namespace MaintenanceTool.Tests
                 }
             }
         }
+
+        [Fact]
+        public void StartScanFillsItsLogRowOrShowsWhyItFailed()
+        {
+            Ui.Prepare();
+            foreach (var port in new[] { "x", "2222" })
+                using (var form = new MainForm())
+                {
+                    var fields = new[] { ("TcpIP", "127.0.0.1"), ("SshPort", port), ("TcpPassword", "master"), ("DatabaseIP", "127.0.0.1"),
+                        ("DatabasePort", "3306"), ("DatabaseDatabase", "master2pc"), ("DatabaseUser", "scan"), ("DatabasePassword", "scan") };
+                    foreach (var (name, text) in fields) form.Get<TextBox>("textBox_scan" + name).Text = text;
+                    // Line 0 has no devices, so the scan window ends at once.
+                    form.Get<NumericUpDown>("numericUpDown_scanLineMax").Value = 0;
+                    _ = form.Handle;
+                    var log = form.Get<DataGridView>("dataGridView_Log");
+                    _ = log.Handle;
+                    var ui = Thread.CurrentThread;
+                    var offThread = 0;
+                    log.CellValueChanged += (s, e) => { if (Thread.CurrentThread != ui) offThread++; };
+                    string error = null, savePath = null;
+                    using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+                    {
+                        // The dialogs run on the scan's thread, so they are answered through Invoke.
+                        timer.Tick += (s, e) =>
+                        {
+                            foreach (var open in Application.OpenForms.Cast<Form>().ToList())
+                                open.BeginInvoke(new Action(() =>
+                                {
+                                    if (open is QuestionForm question && question.DialogResult == DialogResult.None)
+                                    {
+                                        (question.textBox_answer.Text, question.textBox_technicien.Text) = ("Start", "Tech");
+                                        question.DialogResult = DialogResult.OK;
+                                    }
+                                    if (open is ShowException shown)
+                                    {
+                                        error = shown.Get<RichTextBox>("richTextBox_message").Text;
+                                        shown.Close();
+                                    }
+                                    if (open is DataForm scan && scan.threadScan != null && !scan.threadScan.IsAlive)
+                                    {
+                                        savePath = scan.Get<string>("savePath");
+                                        scan.Close();
+                                    }
+                                }));
+                        };
+                        timer.Start();
+                        form.Call("button_startScan_Click", form, EventArgs.Empty);
+                        Assert.True(Ui.PumpUntil(() => !form.Get<Thread>("threadScan").IsAlive, 60));
+                    }
+
+                    Assert.Null(typeof(SplashScreen).Get<SplashScreen>("splash"));
+                    Assert.Equal(FormWindowState.Normal, form.WindowState);
+                    Assert.Empty(form.Get<System.Collections.Generic.List<string>>("runningScan"));
+                    if (port == "x")
+                    {
+                        Assert.Contains("Scan exception", error);
+                        continue;
+                    }
+                    Assert.Null(error);
+                    var row = log.Rows[0];
+                    Assert.Equal(new object[] { "Start", "127.0.0.1", "Done: 0 error(s), 0 warning(s)" }, new[] { row.Cells[0].Value, row.Cells[1].Value, row.Cells[4].Value });
+                    Assert.Equal(0, offThread);
+                    // Only the master's four days of log files are kept; missing days leave no file.
+                    Assert.Equal(8, System.IO.Directory.GetFiles(savePath + "/Logs").Length);
+                    System.IO.Directory.Delete(savePath, true);
+                }
+        }
     }
 }

@@ -1,11 +1,18 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using MaintenanceTool.Classe;
 using MaintenanceTool.Classe.Connection;
 using MaintenanceTool.Classe.Utility;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MaintenanceTool.Tests
@@ -62,11 +69,36 @@ namespace MaintenanceTool.Tests
         }
 
         [Fact]
+        public void SilentControllerEndsBaudSwitchAndGivesNullCalibration()
+        {
+            Ui.Prepare();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var socket = new SynchroneSocket("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, 100, new Stopwatch());
+            Assert.True(socket.StartClient());
+            // An earlier reading succeeded; this one gets no answer.
+            var grid = Ui.Grid(7);
+            var sensor = new Sensor { packetOk = 1, calibrationRetry = 1, calibrationLength = 250, calibrationPower = 400, row = grid.Rows[grid.Rows.Add()] };
+            var run = Task.Run(() => sensor.Calibration(socket));
+            Assert.True(run.Wait(20000), "the baud rate switch gives up on a silent controller");
+            Assert.Equal("NULL/Red NULL/Red NULL/Red", sensor.row.Cells(4, 3));
+            socket.StopClient();
+            listener.Stop();
+        }
+
+        [Fact]
         public void DatabaseOccupationAndLastDetectionPerSensor()
         {
             var find = new FindErrorFromDatabase(Ui.Database(), ".");
             var occupation = Ui.Grid(10);
-            find.Fill_Sensor_Occupation(occupation, 7);
+            // Filled from a worker thread, as the scan does; every cell is set on the grid's thread.
+            var ui = Thread.CurrentThread;
+            var offThread = 0;
+            occupation.CellValueChanged += (s, e) => { if (Thread.CurrentThread != ui) offThread++; };
+            var fill = Task.Run(() => find.Fill_Sensor_Occupation(occupation, 7));
+            Assert.True(Ui.PumpUntil(() => fill.IsCompleted, 30));
+            fill.Wait();
+            Assert.Equal(0, offThread);
             string Week(string address) => string.Join(" ", occupation.Row(address).Cells.Cast<DataGridViewCell>().Skip(1).Select(c => c.Value));
             Assert.Equal(new[] { "M1:C2:S1", "M1:C2:S2", "M2:C2:S1" }, occupation.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
             Assert.Equal("1 1 1 1 1 1 1 7 " + string.Format("{0:0.00}", 1f), Week("M1:C2:S1"));
@@ -85,8 +117,52 @@ namespace MaintenanceTool.Tests
         }
 
         [Fact]
-        public void ErrorLogKeepsOnlyRowsWithAColouredCell()
+        public void SavedJsonIsStrictAndAnUnreachableDatabaseEndsTheExport()
         {
+            Ui.Prepare();
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "planes")).Parent.FullName;
+            // Devices that were never polled have a packet count of 0.
+            var concentrator = new Concentrator();
+            concentrator.sensor.Add(new Sensor { id = 1 });
+            concentrator.vms.Add(new Vms { id = 1 });
+            var parking = new Parking();
+            parking.comLine.Add(new ComLine { concentrator = { concentrator } });
+            Save.SaveSensorJson(parking, dir);
+            Save.SaveVmsJson(parking, dir);
+            foreach (var name in new[] { "sensors", "vms" })
+            {
+                var text = File.ReadAllText(dir + "/planes/" + name + ".json");
+                Assert.DoesNotMatch(@",\s*\]", text);
+                Assert.Equal(0, (int)JArray.Parse(text)[0]["Percentage"]);
+            }
+
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                // The error dialogs run on the export's thread; Cancel answers the address box.
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var open in Application.OpenForms.Cast<Form>().ToList())
+                        open.BeginInvoke(new Action(() => open.DialogResult = DialogResult.Cancel));
+                };
+                timer.Start();
+                var export = Task.Run(() => Save.SaveVmsAssignationJson(new MySQL("127.0.0.1", "1", "none", "none", "none"), dir));
+                Assert.True(Ui.PumpUntil(() => export.IsCompleted, 20), "the export ends when the user cancels");
+            }
+            Assert.False(File.Exists(dir + "/planes/vmsassignation.json"));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void LogTablesHaveACellPerColumnAndErrorLogOnlyColouredRows()
+        {
+            var full = Ui.Grid(4);
+            full.AllowUserToAddRows = true;
+            full.Rows.Add("M1:C2", null, "0", "0/30");
+            var table = new Html(new Parking { name = "p" }, full, full, full, full, full, full, full);
+            table.Build_Full_Log_Table(true, "concentrator", full, false);
+            var rows = table.Get<System.Text.StringBuilder>("stringBuilder").ToString().Split(new[] { "<tr>" }, StringSplitOptions.None).Skip(1);
+            Assert.Equal(new[] { 5, 5 }, rows.Select(r => Regex.Matches(r, "<t[hd]").Count));
+
             var grids = Enumerable.Range(0, 7).Select(_ => Ui.Grid(4)).ToArray();
             void Add(int grid, string address, Color colour) =>
                 grids[grid].Rows[grids[grid].Rows.Add(address, "V", "0", "0/30")].Cells[2].Style.BackColor = colour;

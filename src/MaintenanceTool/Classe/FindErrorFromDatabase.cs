@@ -147,14 +147,14 @@ namespace MaintenanceTool.Classe
 
                         string address = "M" + oneSensor.master + ":C" + oneSensor.concentrator + ":S" + oneSensor.sensor;
                         DataGridViewRow row = new DataGridViewRow();
-                        // Rows are added through Invoke so the grid is changed on its own UI
-                        // thread. The returned row is then styled from the calling thread.
+                        // Rows are added and styled through Invoke so the grid is changed on its own
+                        // UI thread.
                         dgv.Invoke(new Action(() =>
                         {
                             row = dgv.Rows[dgv.Rows.Add(address)];
+                            row.DefaultCellStyle.BackColor = Color.LightGray;
+                            row.Cells[0].Style.BackColor = Color.White;
                         }));
-                        row.DefaultCellStyle.BackColor = Color.LightGray;
-                        row.Cells[0].Style.BackColor = Color.White;
 
                         oneSensor.row = row;
 
@@ -171,7 +171,7 @@ namespace MaintenanceTool.Classe
             read.Close();
             mysql.Close();
 
-            Update_Dgv_Sensor_Occupation(sensorList);
+            dgv.Invoke(new Action(() => Update_Dgv_Sensor_Occupation(sensorList)));
         }
         private void Update_Dgv_Sensor_Occupation(List<UnstableSensor> sensorList)
         {
@@ -187,13 +187,13 @@ namespace MaintenanceTool.Classe
             {
                 string address = "M" + sensor.master + ":C" + sensor.concentrator + ":S" + sensor.sensor;
                 int counter = 0; int sum = 0;
+                sensor.detection.Sort((a, b) => string.CompareOrdinal(a.date, b.date));
 
                 for (int i = 0; i < 7; i++)
                 {
                     // counter holds how many week days had no matching detection, so i - counter
-                    // is the next unread detection. This relies on each sensor's detections
-                    // arriving in ascending date order and never earlier than week[0]; any other
-                    // order shifts every later day into a zero cell.
+                    // is the next unread detection. This relies on the detections being sorted
+                    // by date above and never earlier than week[0].
                     if (sensor.detection.Count <= i - counter)
                     {
                         sensor.row.Cells[i + 1].Value = 0; continue;
@@ -265,9 +265,9 @@ namespace MaintenanceTool.Classe
                     dgv.Invoke(new Action(() =>
                     {
                         row = dgv.Rows[dgv.Rows.Add(address)];
+                        row.DefaultCellStyle.BackColor = Color.LightGray;
+                        row.Cells[0].Style.BackColor = Color.White;
                     }));
-                    row.DefaultCellStyle.BackColor = Color.LightGray;
-                    row.Cells[0].Style.BackColor = Color.White;
 
                     oneSensor.row = row;
 
@@ -306,9 +306,9 @@ namespace MaintenanceTool.Classe
                         dgv.Invoke(new Action(() =>
                         {
                             row = dgv.Rows[dgv.Rows.Add(address)];
+                            row.DefaultCellStyle.BackColor = Color.LightGray;
+                            row.Cells[0].Style.BackColor = Color.White;
                         }));
-                        row.DefaultCellStyle.BackColor = Color.LightGray;
-                        row.Cells[0].Style.BackColor = Color.White;
 
                         oneSensor.row = row;
 
@@ -319,7 +319,7 @@ namespace MaintenanceTool.Classe
             read.Close();
             mysql.Close();
 
-            Update_Dgv_Sensor_Free(sensorList);
+            dgv.Invoke(new Action(() => Update_Dgv_Sensor_Free(sensorList)));
         }
         private void Update_Dgv_Sensor_Free(List<FreeSensor> sensorList)
         {
@@ -370,9 +370,9 @@ namespace MaintenanceTool.Classe
                 dgv.Invoke(new Action(() =>
                 {
                     row = dgv.Rows[dgv.Rows.Add(address)];
+                    row.DefaultCellStyle.BackColor = Color.LightGray;
+                    row.Cells[0].Style.BackColor = Color.White;
                 }));
-                row.DefaultCellStyle.BackColor = Color.LightGray;
-                row.Cells[0].Style.BackColor = Color.White;
 
                 oneSensor.row = row;
 
@@ -381,7 +381,7 @@ namespace MaintenanceTool.Classe
             }
             read.Close();
             mysql.Close();
-            Update_Dgv_Sensor_Occupy(sensorList);
+            dgv.Invoke(new Action(() => Update_Dgv_Sensor_Occupy(sensorList)));
         }
         private void Update_Dgv_Sensor_Occupy(List<OccupySensor> sensorList)
         {
@@ -426,9 +426,9 @@ namespace MaintenanceTool.Classe
                 dgv.Invoke(new Action(() =>
                 {
                     row = dgv.Rows[dgv.Rows.Add(address)];
+                    row.DefaultCellStyle.BackColor = Color.LightGray;
+                    row.Cells[0].Style.BackColor = Color.White;
                 }));
-                row.DefaultCellStyle.BackColor = Color.LightGray;
-                row.Cells[0].Style.BackColor = Color.White;
 
                 oneSensor.row = row;
 
@@ -464,13 +464,13 @@ namespace MaintenanceTool.Classe
                 dgv.Invoke(new Action(() =>
                 {
                     row = dgv.Rows[dgv.Rows.Add(address)];
-                }));
-                row.DefaultCellStyle.BackColor = Color.White;
+                    row.DefaultCellStyle.BackColor = Color.White;
 
-                // Cell 1 takes the date as yyyy-MM-dd, built by hand so it does not depend on
-                // culture settings. Cell 2 takes the time text as the database returns it.
-                row.Cells[1].Value = date.Date.Year.ToString("D4") + "-" + date.Date.Month.ToString("D2") + "-" + date.Date.Day.ToString("D2");
-                row.Cells[2].Value = hour;
+                    // Cell 1 takes the date as yyyy-MM-dd, built by hand so it does not depend on
+                    // culture settings. Cell 2 takes the time text as the database returns it.
+                    row.Cells[1].Value = date.Date.Year.ToString("D4") + "-" + date.Date.Month.ToString("D2") + "-" + date.Date.Day.ToString("D2");
+                    row.Cells[2].Value = hour;
+                }));
 
             }
             read.Close();
@@ -499,11 +499,11 @@ namespace MaintenanceTool.Classe
                 dgv.Invoke(new Action(() =>
                 {
                     row = dgv.Rows[dgv.Rows.Add(address)];
-                }));
-                row.DefaultCellStyle.BackColor = Color.White;
+                    row.DefaultCellStyle.BackColor = Color.White;
 
-                row.Cells[1].Value = date.Date.Year.ToString("D4") + "-" + date.Date.Month.ToString("D2") + "-" + date.Date.Day.ToString("D2");
-                row.Cells[2].Value = hour;
+                    row.Cells[1].Value = date.Date.Year.ToString("D4") + "-" + date.Date.Month.ToString("D2") + "-" + date.Date.Day.ToString("D2");
+                    row.Cells[2].Value = hour;
+                }));
 
             }
             read.Close();

@@ -34,34 +34,39 @@ namespace MaintenanceTool.Classe
             // opened here.
             if (mysql.Open() == false) return;
 
-            SplashScreen.UpdateAction("Retrieving master version");
-            // Each Fill method returns early when a query yields no reader. In that case the
-            // connection is still closed here, but later lines or concentrators are silently
-            // skipped.
-            GetVersion(parking);
+            try
+            {
+                SplashScreen.UpdateAction("Retrieving master version");
+                // Each Fill method returns early when a query yields no reader. In that case the
+                // connection is still closed here, but later lines or concentrators are silently
+                // skipped.
+                GetVersion(parking);
 
-            SplashScreen.UpdateAction("Retrieving com line");
-            FillLine(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving com line");
+                FillLine(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving concentrators");
-            FillConcentrator(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving concentrators");
+                FillConcentrator(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving sensors");
-            FillSensor(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving sensors");
+                FillSensor(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving vms");
-            FillVms(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving vms");
+                FillVms(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving afalink");
-            FillAfalink(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving afalink");
+                FillAfalink(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving ble");
-            FillBle(parking, elementData);
+                SplashScreen.UpdateAction("Retrieving ble");
+                FillBle(parking, elementData);
 
-            SplashScreen.UpdateAction("Retrieving vms sortie");
-            FillVmsSortie(parking, elementData);
-
-            mysql.Close();
+                SplashScreen.UpdateAction("Retrieving vms sortie");
+                FillVmsSortie(parking, elementData);
+            }
+            finally
+            {
+                mysql.Close();
+            }
         }
 
         /// <summary>

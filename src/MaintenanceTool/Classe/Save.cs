@@ -53,8 +53,7 @@ namespace MaintenanceTool.Classe
         }
 
         /// <summary>
-        /// Writes planes/sensors.json by hand. Every object ends with "},", including the last one
-        /// before "]".
+        /// Writes planes/sensors.json by hand. Every object but the last ends with "},".
         /// </summary>
         public static void SaveSensorJson(Parking parking, string path)
         {
@@ -82,8 +81,8 @@ namespace MaintenanceTool.Classe
                         sb.Append("\"isAfapark\": " + comLine.isAfapark.ToString().ToLower() + ",");
                         sb.Append("\"Version\": \"" + sensor.version.ToString() + "\",");
                         // Integer loss percentage. For example, 3 lost out of 50 gives 3*100/50 =
-                        // 6. packet must be non-zero, or this throws.
-                        sb.Append("\"Percentage\": " + (sensor.packetLose * 100 / sensor.packet).ToString() + ",");
+                        // 6. A packet count of 0 gives 0.
+                        sb.Append("\"Percentage\": " + (sensor.packet > 0 ? sensor.packetLose * 100 / sensor.packet : 0).ToString() + ",");
                         if (sensor.calibrationLength == 99999)
                             sb.Append("\"Calibration\": \"NULL\",");
                         else
@@ -94,6 +93,9 @@ namespace MaintenanceTool.Classe
                     }
                 }
             }
+            // The last object takes no comma, so the file is valid JSON.
+            int last = sb.ToString().LastIndexOf("},");
+            if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
             using (FileStream fs = new FileStream(j + "/sensors.json", FileMode.Create))
@@ -127,13 +129,16 @@ namespace MaintenanceTool.Classe
                         sb.Append("\"Rotation\": " + vms.rotation + ",");
                         sb.Append("\"isAfapark\": " + comLine.isAfapark.ToString().ToLower() + ",");
                         sb.Append("\"Version\": \"" + vms.version.ToString() + "\",");
-                        sb.Append("\"Percentage\": " + (vms.packetLose * 100 / vms.packet).ToString() + ",");
+                        sb.Append("\"Percentage\": " + (vms.packet > 0 ? vms.packetLose * 100 / vms.packet : 0).ToString() + ",");
                         sb.Append("\"Error\": " + vms.error.ToString().ToLower() + ",");
                         sb.Append("\"Warning\": " + vms.warning.ToString().ToLower());
                         sb.AppendLine("},");
                     }
                 }
             }
+            // The last object takes no comma, so the file is valid JSON.
+            int last = sb.ToString().LastIndexOf("},");
+            if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
             using (FileStream fs = new FileStream(j + "/vms.json", FileMode.Create))
@@ -146,8 +151,8 @@ namespace MaintenanceTool.Classe
         }
 
         /// <summary>
-        /// If Open fails, this shows the address and calls itself again, so it keeps retrying until
-        /// a connection succeeds.
+        /// If Open fails, this shows the address and calls itself again while the user chooses
+        /// Retry.
         /// </summary>
         public static void SaveVmsAssignationJson(MySQL mysql, string path)
         {
@@ -156,8 +161,9 @@ namespace MaintenanceTool.Classe
             sb.AppendLine("[");
             if (mysql.Open() == false)
             {
-                MessageBox.Show(mysql.ip + ":" + mysql.port);
-                SaveVmsAssignationJson(mysql, path);
+                // Retries only while the user asks to, so an unreachable server ends the export.
+                if (MessageBox.Show(mysql.ip + ":" + mysql.port, "MySQL", MessageBoxButtons.RetryCancel) == DialogResult.Retry)
+                    SaveVmsAssignationJson(mysql, path);
                 return;
             }
             // Pairs each sign in zonesstate with the sensors of the same zone, giving one JSON
@@ -178,6 +184,9 @@ namespace MaintenanceTool.Classe
             }
             reader.Close();
             mysql.Close();
+            // The last object takes no comma, so the file is valid JSON.
+            int last = sb.ToString().LastIndexOf("},");
+            if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
             using (FileStream fs = new FileStream(j + "/vmsassignation.json", FileMode.Create))
@@ -200,7 +209,10 @@ namespace MaintenanceTool.Classe
             mysql.Open();
             MySql.Data.MySqlClient.MySqlDataReader reader = mysql.Query("SELECT t1.zoneid as id, t1.DataWmf AS plane, t2.Name as Name from cfgplanes t1, zonesstate t2 WHERE t1.zoneid = t2.zone");
             if (reader == null)
+            {
+                mysql.Close();
                 return;
+            }
             long byteReaded = 0;
             while (reader.Read())
             {
@@ -209,7 +221,7 @@ namespace MaintenanceTool.Classe
                 string imgName = "/planes_" + reader["id"];
                 SplashScreen.UpdateAction("Downloading plane level: " + reader["id"]);
                 //Sauvegarde de fichier dans une variable 
-                FileStream fs = new FileStream(path + imgName + ".wmf", FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream fs = new FileStream(path + imgName + ".wmf", FileMode.Create, FileAccess.ReadWrite);
                 BinaryWriter bw = new BinaryWriter(fs);
                 byteReaded = 0;
 
@@ -256,9 +268,9 @@ namespace MaintenanceTool.Classe
                                 for (int j = 0; j < bitmap.Height; j++)
                                 {
                                     Color clr = bitmap.GetPixel(i, j);
-                                    // Pixels with any channel above 200 are turned gray, which
-                                    // also greys light colours, not just white.
-                                    if (clr.R > 200 || clr.G > 200 || clr.B > 200)
+                                    // Only white and near-white pixels, with every channel above
+                                    // 200, are turned gray, so coloured plan lines stay.
+                                    if (clr.R > 200 && clr.G > 200 && clr.B > 200)
                                     {
                                         bitmap.SetPixel(i, j, Color.Gray);
                                     }

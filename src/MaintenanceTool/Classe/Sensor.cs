@@ -78,6 +78,8 @@ namespace MaintenanceTool.Classe
                 row.Cells[6].Style.BackColor = System.Drawing.Color.Red;
                 return;
             }
+            // A new reading replaces any earlier one, so a failed one shows NULL and not old values.
+            calibrationLength = 99999;
             for (int i = 0; i < calibrationRetry; i++)
             {
                 var rcv = Packet.SendPacketByte(socket, Frame.Sensor_Calibration(id).Item1, Frame.Sensor_Calibration(id).Item2, 57600);

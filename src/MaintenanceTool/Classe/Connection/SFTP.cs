@@ -55,7 +55,10 @@ namespace MaintenanceTool.Classe.Connection
             }
         }
 
-        public void DownloadFile(string file, string pathSave, string fileSave)
+        /// <summary>
+        /// False when the download fails; the local file it began is then deleted.
+        /// </summary>
+        public bool DownloadFile(string file, string pathSave, string fileSave)
         {
             try
             {
@@ -65,10 +68,12 @@ namespace MaintenanceTool.Classe.Connection
                 {
                     sftpClient.DownloadFile(file, fileStream);
                 }
+                return true;
             }
             catch (Exception)
             {
-
+                if (File.Exists(pathSave + fileSave)) File.Delete(pathSave + fileSave);
+                return false;
             }
         }
     }

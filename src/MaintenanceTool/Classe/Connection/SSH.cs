@@ -30,7 +30,7 @@ namespace MaintenanceTool.Classe.Connection
         public string Run(string cmd)
         {
             // Result is the standard output of the remote command.
-            return client.RunCommand("exec \"/var/lib/asterisk/bin/retrieve_conf\"").Result;
+            return client.RunCommand(cmd).Result;
         }
     }
 }

@@ -130,6 +130,7 @@ namespace MaintenanceTool.Classe.Connection
             {
             }
 
+            this.socket?.Close();
             return false;
         }
 
@@ -344,15 +345,17 @@ namespace MaintenanceTool.Classe.Connection
             }
 
             Tuple<bool, string> result;
+            Stopwatch stopwatch = Stopwatch.StartNew();
 
-            // Retries with no limit until the reply contains "okp", so a silent controller blocks
-            // this call.
+            // Retries for two seconds, as Send_Connection does, until the reply contains "okp";
+            // a silent controller gives false.
             do
             {
                 this.Send(Frame.BaudRate_115200().Item1, Frame.BaudRate_115200().Item2);
                 result = this.ReceiveString();
             }
-            while (result == null || !result.Item2.ToLower().Contains("okp"));
+            while ((result == null || !result.Item2.ToLower().Contains("okp")) && stopwatch.ElapsedMilliseconds < 2000);
+            if (result == null || !result.Item2.ToLower().Contains("okp")) return false;
 
             // The new speed is recorded only after the controller confirms it.
             this.baudrate = 115200;
@@ -368,13 +371,15 @@ namespace MaintenanceTool.Classe.Connection
             }
 
             Tuple<bool, string> result;
+            Stopwatch stopwatch = Stopwatch.StartNew();
 
             do
             {
                 this.Send(Frame.BaudRate_57600().Item1, Frame.BaudRate_57600().Item2);
                 result = this.ReceiveString();
             }
-            while (result == null || !result.Item2.ToLower().Contains("okp"));
+            while ((result == null || !result.Item2.ToLower().Contains("okp")) && stopwatch.ElapsedMilliseconds < 2000);
+            if (result == null || !result.Item2.ToLower().Contains("okp")) return false;
 
             this.baudrate = 57600;
 

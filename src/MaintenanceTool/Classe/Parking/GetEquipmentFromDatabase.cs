@@ -34,28 +34,33 @@ namespace MaintenanceTool.Classe
                 return;
             }
 
-            SplashScreen.UpdateAction("Retrieving master version");
-            GetMasterVersion();
+            try
+            {
+                SplashScreen.UpdateAction("Retrieving master version");
+                GetMasterVersion();
 
-            SplashScreen.UpdateAction("Retrieving CONCENTRTOR");
-            GetConcentators(minLine, maxLine, minConcentrator, maxConcentrator);
+                SplashScreen.UpdateAction("Retrieving CONCENTRTOR");
+                GetConcentators(minLine, maxLine, minConcentrator, maxConcentrator);
 
-            SplashScreen.UpdateAction("Retrieving SENSOR");
-            GetSensors(minLine, maxLine, minConcentrator, maxConcentrator);
+                SplashScreen.UpdateAction("Retrieving SENSOR");
+                GetSensors(minLine, maxLine, minConcentrator, maxConcentrator);
 
-            SplashScreen.UpdateAction("Retrieving VMS");
-            GetVms(minLine, maxLine, minConcentrator, maxConcentrator);
+                SplashScreen.UpdateAction("Retrieving VMS");
+                GetVms(minLine, maxLine, minConcentrator, maxConcentrator);
 
-            SplashScreen.UpdateAction("Retrieving ZALNORIO");
-            GetZalnorio(minLine, maxLine, minConcentrator, maxConcentrator);
+                SplashScreen.UpdateAction("Retrieving ZALNORIO");
+                GetZalnorio(minLine, maxLine, minConcentrator, maxConcentrator);
 
-            SplashScreen.UpdateAction("Retrieving BLE");
-            GetBle(minLine, maxLine, minConcentrator, maxConcentrator);
+                SplashScreen.UpdateAction("Retrieving BLE");
+                GetBle(minLine, maxLine, minConcentrator, maxConcentrator);
 
-            SplashScreen.UpdateAction("Retrieving Sorties VMS");
-            GetSortie(minLine, maxLine, minConcentrator, maxConcentrator);
-
-            mySQL.Close();
+                SplashScreen.UpdateAction("Retrieving Sorties VMS");
+                GetSortie(minLine, maxLine, minConcentrator, maxConcentrator);
+            }
+            finally
+            {
+                mySQL.Close();
+            }
         }
 
         public void GetMasterVersion()

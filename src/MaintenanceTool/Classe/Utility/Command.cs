@@ -424,7 +424,7 @@ namespace MaintenanceTool.Classe.Utility
 
         public static bool Open_Afalink(SynchroneSocket socket, Equipment equipment, DataForm from)
         {
-            Command.AppendText(from, "Open afalink M" + equipment.address.master + ":C" + equipment.address.id + ":A" + equipment.address.id, Color.Black);
+            Command.AppendText(from, "Open afalink M" + equipment.address.master + ":C" + equipment.address.concentrator + ":A" + equipment.address.id, Color.Black);
             Command.Change_Label_Text(from.afalinkAddress, "M" + equipment.address.master + ":C" + equipment.address.concentrator + ":A" + equipment.address.id, Color.Black);
             Command.Change_Label_Text(from.afalinkState, "Opening", Color.Green);
 
@@ -463,7 +463,7 @@ namespace MaintenanceTool.Classe.Utility
         }
         public static bool Close_Afalink(SynchroneSocket socket, Equipment equipment, DataForm from)
         {
-            Command.AppendText(from, "Closing afalink M" + equipment.address.master + ":C" + equipment.address.id + ":A" + equipment.address.id, Color.Black);
+            Command.AppendText(from, "Closing afalink M" + equipment.address.master + ":C" + equipment.address.concentrator + ":A" + equipment.address.id, Color.Black);
             Command.Change_Label_Text(from.afalinkAddress, "M" + equipment.address.master + ":C" + equipment.address.concentrator + ":A" + equipment.address.id, Color.Black);
             Command.Change_Label_Text(from.afalinkState, "Closing", Color.Red);
 

@@ -279,13 +279,14 @@ namespace MaintenanceTool.Classe.Utility
 
             stringBuilder.AppendLine("<div class=\"progress\">");
 
-            // The counts are floats, so 100 / total is not integer division. For example, with
+            // The counts are floats, so 100 / total is not integer division, and a total of 0 is
+            // taken as 1 so that an empty parking gives widths of 0. For example, with
             // total 20, ok 15, warning 3 and error 2, the three widths are 75, 15 and 10 and add
             // up to 100. Replace turns a culture decimal comma into the dot that CSS needs, as in
             // "7,5" becoming "7.5".
-            stringBuilder.AppendLine("<div class=\"progress-ba bg-success\" role=\"progressbar\" style=\"width: " + ((100 / total) * (ok)).ToString().Replace(',','.') + "%\" aria-valuenow=\"15\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
-            stringBuilder.AppendLine("<div class=\"progress-bar bg-warning\" role=\"progressbar\" style=\"width: " + ((100 / total) * (warning)).ToString().Replace(',','.') + "%\" aria-valuenow=\"30\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
-            stringBuilder.AppendLine("<div class=\"progress-bar bg-danger\" role=\"progressbar\" style=\"width:" + ((100 / total) * (error)).ToString().Replace(',','.') + "%\" aria-valuenow=\"20\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
+            stringBuilder.AppendLine("<div class=\"progress-bar bg-success\" role=\"progressbar\" style=\"width: " + ((100 / Math.Max(total, 1)) * (ok)).ToString().Replace(',','.') + "%\" aria-valuenow=\"15\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
+            stringBuilder.AppendLine("<div class=\"progress-bar bg-warning\" role=\"progressbar\" style=\"width: " + ((100 / Math.Max(total, 1)) * (warning)).ToString().Replace(',','.') + "%\" aria-valuenow=\"30\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
+            stringBuilder.AppendLine("<div class=\"progress-bar bg-danger\" role=\"progressbar\" style=\"width:" + ((100 / Math.Max(total, 1)) * (error)).ToString().Replace(',','.') + "%\" aria-valuenow=\"20\" aria-valuemin=\"0\" aria-valuemax=\"100\"></div>");
 
 
             stringBuilder.AppendLine("</div>");
@@ -586,10 +587,11 @@ namespace MaintenanceTool.Classe.Utility
 
             int count = 0;
 
-            // Every grid row is walked, including the new-row placeholder when the grid allows
-            // adding rows. Its cells are usually all null, so it yields a row holding only the ID.
+            // Every grid row is walked, except the new-row placeholder when the grid allows
+            // adding rows.
             foreach (DataGridViewRow dgvrow in dgv.Rows)
             {
+                if (dgvrow.IsNewRow) continue;
                 // The ID is the running row number in this table, not a value read from the grid.
                 // It restarts at 1 for every pane.
                 count++;
@@ -598,9 +600,9 @@ namespace MaintenanceTool.Classe.Utility
 
                 foreach (DataGridViewCell cell in dgvrow.Cells)
                 {
-                    // Cells with a null value produce no td at all rather than an empty one. A row
-                    // with a null cell is therefore shorter than the header.
-                    if(cell.Value != null)
+                    // One td for each header column, the calibration ones only with hasCalib; a
+                    // null cell gives an empty td, so every row is as long as the header.
+                    if (cell.ColumnIndex < (hasCalib ? 7 : 4))
                     {
                         String color = "";
                         // Only the two exact colours Color.Red and Color.Orange map to Bootstrap
@@ -616,7 +618,7 @@ namespace MaintenanceTool.Classe.Utility
                         }
                         // The cell text is written into the markup unchanged, so characters such
                         // as < or & in a value are interpreted as HTML.
-                        stringBuilder.AppendLine("<td class=\"" + color + "\">" + cell.Value.ToString() + "</td>");
+                        stringBuilder.AppendLine("<td class=\"" + color + "\">" + cell.Value + "</td>");
                     }
                 }
                 stringBuilder.AppendLine("</tr>");
@@ -707,8 +709,8 @@ namespace MaintenanceTool.Classe.Utility
 
             foreach (DataGridViewRow dgvrow in dgv.Rows)
             {
-                // A coloured cell qualifies its row even when that cell's value is null and is not
-                // written out. A grid row with no coloured cell never appears here.
+                // A coloured cell qualifies its row even when that cell's value is null. A grid
+                // row with no coloured cell never appears here.
                 if (dgvrow.Cells.Cast<DataGridViewCell>().Where(x => x.Style.BackColor == Color.Red || x.Style.BackColor == Color.Orange).Count() != 0)
                 {
                     count++;
@@ -717,7 +719,7 @@ namespace MaintenanceTool.Classe.Utility
 
                     foreach (DataGridViewCell cell in dgvrow.Cells)
                     {
-                        if (cell.Value != null)
+                        if (cell.ColumnIndex < (hasCalib ? 7 : 4))
                         {
                             String color = "";
                             if (cell.Style.BackColor == Color.Red)
@@ -728,7 +730,7 @@ namespace MaintenanceTool.Classe.Utility
                             {
                                 color = "bg-warning";
                             }
-                            stringBuilder.AppendLine("<td class=\"" + color + "\">" + cell.Value.ToString() + "</td>");
+                            stringBuilder.AppendLine("<td class=\"" + color + "\">" + cell.Value + "</td>");
 
                         }
                     }
@@ -815,7 +817,7 @@ namespace MaintenanceTool.Classe.Utility
             stringBuilder.AppendLine("</div>");
             stringBuilder.AppendLine("</div>");
             stringBuilder.AppendLine("</div>");
-            stringBuilder.AppendLine("<canvas class=\"\" style=\"background-color: #fffff;display:block; margin-top: 50px; max-width:100%; height: auto;\" onmousemove=\"canvasMouseMove(event)\" onmousedown=\"canvasMouseDown(event)\"></canvas>");
+            stringBuilder.AppendLine("<canvas class=\"\" style=\"background-color: #ffffff;display:block; margin-top: 50px; max-width:100%; height: auto;\" onmousemove=\"canvasMouseMove(event)\" onmousedown=\"canvasMouseDown(event)\"></canvas>");
             stringBuilder.AppendLine("</div>");
             stringBuilder.AppendLine("</div>");
             

@@ -100,8 +100,8 @@ namespace MaintenanceTool.Classe.Utility
 		}
 
 		/// <summary>
-		/// Writes planes\sensors.json from Sensor equipment only. Every object is followed by a
-		/// comma, including the last one, and the planes folder must already exist.
+		/// Writes planes\sensors.json from Sensor equipment only. Every object but the last is
+		/// followed by a comma, and the planes folder must already exist.
 		/// </summary>
 		public static void SaveSensorJson(ParkingInformation parkingInformation, string path)
 		{
@@ -129,8 +129,8 @@ namespace MaintenanceTool.Classe.Utility
 					sb.Append("\"isValrotor\": " + equipment.information.isValrotor.ToString().ToLower() + ",");
 					sb.Append("\"Version\": \"" + equipment.information.version.ToString() + "\",");
 					// Integer packet-loss percentage, truncated. Example: 7 lost of 30 gives
-					// 700/30 = 23. A packet count of 0 throws DivideByZeroException.
-					sb.Append("\"Percentage\": " + ((equipment.communication.packetLose * 100) / equipment.communication.packet).ToString() + ",");
+					// 700/30 = 23. A packet count of 0 gives 0.
+					sb.Append("\"Percentage\": " + (equipment.communication.packet > 0 ? (equipment.communication.packetLose * 100) / equipment.communication.packet : 0).ToString() + ",");
 					sb.Append("\"Calibration\": \"" + equipment.calibration.lenght + "\",");
 					sb.Append("\"Error\": " + equipment.report.error.ToString().ToLower() + ",");
 					sb.Append("\"Warning\": " + equipment.report.warning.ToString().ToLower() );
@@ -139,6 +139,9 @@ namespace MaintenanceTool.Classe.Utility
 				}
 			}
 
+			// The last object takes no comma, so the file is valid JSON.
+			int last = sb.ToString().LastIndexOf("},");
+			if (last >= 0) sb.Remove(last + 1, 1);
 			sb.AppendLine("]");
 
 			using(FileStream fs = new FileStream(path + "\\sensors.json", FileMode.Create))
@@ -177,7 +180,7 @@ namespace MaintenanceTool.Classe.Utility
 					sb.Append("\"Rotation\": " + equipment.position.rotation + ",");
 					sb.Append("\"isValrotor\": " + equipment.information.isValrotor.ToString().ToLower() + ",");
 					sb.Append("\"Version\": \"" + equipment.information.version.ToString() + "\",");
-					sb.Append("\"Percentage\": " + ((equipment.communication.packetLose * 100) / equipment.communication.packet).ToString() + ",");
+					sb.Append("\"Percentage\": " + (equipment.communication.packet > 0 ? (equipment.communication.packetLose * 100) / equipment.communication.packet : 0).ToString() + ",");
 					sb.Append("\"Error\": " + equipment.report.error.ToString().ToLower()+ ",");
 					sb.Append("\"Warning\": " + equipment.report.warning.ToString().ToLower());
 
@@ -185,6 +188,9 @@ namespace MaintenanceTool.Classe.Utility
 				}
 			}
 
+			// The last object takes no comma, so the file is valid JSON.
+			int last = sb.ToString().LastIndexOf("},");
+			if (last >= 0) sb.Remove(last + 1, 1);
 			sb.AppendLine("]");
 
 			using(FileStream fs = new FileStream(path + "\\vms.json", FileMode.Create))
@@ -207,12 +213,13 @@ namespace MaintenanceTool.Classe.Utility
 
 			sb.AppendLine("[");
 
-			// When the connection fails, the address is shown and the method calls itself again.
-			// It keeps retrying until Open succeeds, and every failure adds one more stack frame.
+			// When the connection fails, the address is shown and the method calls itself again
+			// if the user chooses Retry.
 			if (!mysql.Open())
 			{
-				MessageBox.Show(mysql.ip + ":" + mysql.port);
-				SaveVmsAssignationJson(mysql, path);
+				// Retries only while the user asks to, so an unreachable server ends the export.
+				if (MessageBox.Show(mysql.ip + ":" + mysql.port, "MySQL", MessageBoxButtons.RetryCancel) == DialogResult.Retry)
+					SaveVmsAssignationJson(mysql, path);
 				return;
 			}
 
@@ -235,6 +242,9 @@ namespace MaintenanceTool.Classe.Utility
 			reader.Close();
 			mysql.Close();
 
+			// The last object takes no comma, so the file is valid JSON.
+			int last = sb.ToString().LastIndexOf("},");
+			if (last >= 0) sb.Remove(last + 1, 1);
 			sb.AppendLine("]");
 
 			using(FileStream fs = new FileStream(planesPath + "\\vmsassignation.json", FileMode.Create))
@@ -257,9 +267,12 @@ namespace MaintenanceTool.Classe.Utility
 
 			MySqlDataReader reader = mysql.Query("SELECT t1.zoneid as id, t1.DataWmf AS plane, t2.Name as Name from cfgplanes t1, zonesstate t2 WHERE t1.zoneid = t2.zone");
 
-			// The connection opened above stays open on this early return.
+			// The connection opened above is closed on this early return.
 			if(reader == null)
+			{
+				mysql.Close();
 				return;
+			}
 
 			long offSet = 0;
 
@@ -269,9 +282,9 @@ namespace MaintenanceTool.Classe.Utility
 
 				SplashScreen.UpdateAction("Downloading plane level: " + reader["id"]);
 
-				// OpenOrCreate does not truncate, so a longer file left from an earlier run keeps
-				// its tail bytes beyond the newly written data.
-				FileStream fs = new FileStream(path + name + ".wmf", FileMode.OpenOrCreate, FileAccess.ReadWrite);
+				// Create truncates a longer file left from an earlier run, so none of its tail
+				// bytes stay beyond the newly written data.
+				FileStream fs = new FileStream(path + name + ".wmf", FileMode.Create, FileAccess.ReadWrite);
 				BinaryWriter bw = new BinaryWriter(fs);
 				offSet = 0;
 
