@@ -14,10 +14,15 @@ trap 'stubs/standins.sh stop' EXIT
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 status=0
-for name in ProductionTool MaintenanceTool; do
-    (cd "tests/$name.Tests/bin/Debug/net48" &&
-        xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$name.Tests.dll" -parallel none -noshadow -xml result.xml) || status=1
-done
+# One X server for both runs: xvfb-run does not wait for its server to end, so a second one
+# started right after could lose its display to the first one's clean-up.
+export runner
+xvfb-run -a -s "-screen 0 1280x1024x24" bash -c '
+    status=0
+    for name in ProductionTool MaintenanceTool; do
+        (cd "tests/$name.Tests/bin/Debug/net48" && mono "$runner" "$name.Tests.dll" -parallel none -noshadow -xml result.xml) || status=1
+    done
+    exit $status' || status=1
 python3 - tests/*/bin/Debug/net48/result.xml <<'PY'
 import sys, xml.etree.ElementTree as ET
 runs = [ET.parse(f).getroot().find("assembly") for f in sys.argv[1:]]
