@@ -36,7 +36,7 @@ namespace ProductionTool
             this.lblOptions = new System.Windows.Forms.Label();
             this.btnStart = new System.Windows.Forms.Button();
             this.chkSystem = new System.Windows.Forms.CheckBox();
-            this.btnCreate = new System.Windows.Forms.Button();
+            this.btnCheck = new System.Windows.Forms.Button();
             this.txtIP = new System.Windows.Forms.TextBox();
             this.label4 = new System.Windows.Forms.Label();
             this.tabPage2 = new System.Windows.Forms.TabPage();
@@ -144,7 +144,7 @@ namespace ProductionTool
             this.tabPage1.Controls.Add(this.lblOptions);
             this.tabPage1.Controls.Add(this.btnStart);
             this.tabPage1.Controls.Add(this.chkSystem);
-            this.tabPage1.Controls.Add(this.btnCreate);
+            this.tabPage1.Controls.Add(this.btnCheck);
             this.tabPage1.Controls.Add(this.txtIP);
             this.tabPage1.Controls.Add(this.label4);
             this.tabPage1.Location = new System.Drawing.Point(4, 22);
@@ -287,15 +287,15 @@ namespace ProductionTool
             this.chkSystem.Text = "\"System\" Update";
             this.chkSystem.UseVisualStyleBackColor = true;
             // 
-            // btnCreate
+            // btnCheck
             // 
-            this.btnCreate.Location = new System.Drawing.Point(437, 224);
-            this.btnCreate.Name = "btnCreate";
-            this.btnCreate.Size = new System.Drawing.Size(75, 23);
-            this.btnCreate.TabIndex = 24;
-            this.btnCreate.Text = "Check";
-            this.btnCreate.UseVisualStyleBackColor = true;
-            this.btnCreate.Click += new System.EventHandler(this.btnCreate_Click);
+            this.btnCheck.Location = new System.Drawing.Point(437, 224);
+            this.btnCheck.Name = "btnCheck";
+            this.btnCheck.Size = new System.Drawing.Size(75, 23);
+            this.btnCheck.TabIndex = 24;
+            this.btnCheck.Text = "Check";
+            this.btnCheck.UseVisualStyleBackColor = true;
+            this.btnCheck.Click += new System.EventHandler(this.btnCheck_Click);
             // 
             // txtIP
             // 
@@ -533,7 +533,7 @@ namespace ProductionTool
         private System.Windows.Forms.Label lblOptions;
         private System.Windows.Forms.Button btnStart;
         private System.Windows.Forms.CheckBox chkSystem;
-        private System.Windows.Forms.Button btnCreate;
+        private System.Windows.Forms.Button btnCheck;
         private System.Windows.Forms.TextBox txtIP;
         private System.Windows.Forms.Label label4;
         private System.Windows.Forms.Label label7;

@@ -39,10 +39,10 @@ namespace ProductionTool
             }
         }
 
-        private void btnCreate_Click(object sender, EventArgs e)
+        private void btnCheck_Click(object sender, EventArgs e)
         {
             txtLog.Clear();
-            btnCreate.Enabled = false;
+            btnCheck.Enabled = false;
 
             try
             {
@@ -54,7 +54,7 @@ namespace ProductionTool
                     {
                         btnStart.Enabled = false;
                         MessageBox.Show("A VM/Device with this ip address has not been found: " + ip);
-                        btnCreate.Enabled = true;
+                        btnCheck.Enabled = true;
                         return;
                     }
                     isPinBoxV2 = CommUtils.SftpPathExists(ip, "/usr/local/pinOS/Docker/");
@@ -62,7 +62,7 @@ namespace ProductionTool
                     {
                         btnStart.Enabled = false;
                         MessageBox.Show("VM/Device not found: " + ip);
-                        btnCreate.Enabled = true;
+                        btnCheck.Enabled = true;
                         return;
                     }
 
@@ -76,7 +76,7 @@ namespace ProductionTool
 
             }
 
-            btnCreate.Enabled = true;
+            btnCheck.Enabled = true;
         }
 
         public Task<bool> RunDownload()

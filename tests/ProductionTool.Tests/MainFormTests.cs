@@ -44,11 +44,11 @@ namespace ProductionTool.Tests
                 var start = form.Get<Button>("btnStart");
                 list.Items.Clear();
                 list.Items.Add("127.0.0.1");
-                Assert.Equal(new[] { "All VM/Device have been found!" }, form.Press("btnCreate_Click"));
+                Assert.Equal(new[] { "All VM/Device have been found!" }, form.Press("btnCheck_Click"));
                 Assert.True(start.Enabled);
 
                 list.Items.Add("127.0.0.9");
-                Assert.Contains("A VM/Device with this ip address has not been found: 127.0.0.9", form.Press("btnCreate_Click"));
+                Assert.Contains("A VM/Device with this ip address has not been found: 127.0.0.9", form.Press("btnCheck_Click"));
                 Assert.False(start.Enabled);
             }
         }
