@@ -388,17 +388,17 @@ namespace ProductionTool
                             cmd += " " + arguments;
                         }
 
-                        SshCommand rebootCmd = sshClient.RunCommand(cmd);
+                        SshCommand sshCommand = sshClient.RunCommand(cmd);
                         
                         // Any stderr output, even a warning from an otherwise successful command,
                         // is treated as failure; the catch then returns an empty string.
-                        if(!String.IsNullOrWhiteSpace(rebootCmd.Error))
+                        if(!String.IsNullOrWhiteSpace(sshCommand.Error))
                         {
-                            MessageBox.Show(rebootCmd.Error);
-                            throw new Exception(rebootCmd.Error);
+                            MessageBox.Show(sshCommand.Error);
+                            throw new Exception(sshCommand.Error);
                         }
 
-                        result = rebootCmd.Result;
+                        result = sshCommand.Result;
                         sshClient.Disconnect();
 
                     }
@@ -441,15 +441,15 @@ namespace ProductionTool
 
                     if (sshClient.IsConnected)
                     {
-                        SshCommand rebootCmd = sshClient.RunCommand(command);
+                        SshCommand sshCommand = sshClient.RunCommand(command);
 
-                        if (!String.IsNullOrWhiteSpace(rebootCmd.Error))
+                        if (!String.IsNullOrWhiteSpace(sshCommand.Error))
                         {
-                            MessageBox.Show(rebootCmd.Error);
-                            throw new Exception(rebootCmd.Error);
+                            MessageBox.Show(sshCommand.Error);
+                            throw new Exception(sshCommand.Error);
                         }
 
-                        result = rebootCmd.Result;
+                        result = sshCommand.Result;
                         sshClient.Disconnect();
 
                     }
