@@ -228,22 +228,22 @@ namespace ProductionTool
 
         public static XElement GetConfig(string configFilePath)
         {
-            XElement xtr = null;
+            XElement config = null;
             try
             {
                 if (File.Exists(configFilePath))
                 {
                     // Whitespace is kept on load and formatting disabled on save so the file
                     // layout survives an edit.
-                    xtr = XElement.Load(configFilePath, LoadOptions.PreserveWhitespace);
+                    config = XElement.Load(configFilePath, LoadOptions.PreserveWhitespace);
                 }
             }
             catch (Exception exp) { }
 
-            return xtr;
+            return config;
         }
 
-        public static bool SaveConfig(string configFilePath, XElement xtr)
+        public static bool SaveConfig(string configFilePath, XElement config)
         {
             if (File.Exists(configFilePath))
             {
@@ -253,7 +253,7 @@ namespace ProductionTool
                     // partly written.
                     using (FileStream fs = new FileStream(configFilePath, FileMode.Create))
                     {
-                        xtr.Save(fs, SaveOptions.DisableFormatting);
+                        config.Save(fs, SaveOptions.DisableFormatting);
                     }
                     
                     return true;
