@@ -166,7 +166,7 @@ namespace ProductionTool
                 // the top-level target.
                 client.ChangeDirectory(remotePath);
                 var directory = new DirectoryInfo(localPath);
-                foreach (System.IO.FileSystemInfo file in directory.EnumerateFileSystemInfos())
+                foreach (FileSystemInfo file in directory.EnumerateFileSystemInfos())
                 {
                     if (file.Attributes.HasFlag(FileAttributes.Directory))
                     {
@@ -482,7 +482,7 @@ namespace ProductionTool
                     authMethods.Add(new PrivateKeyAuthenticationMethod(sshUser, keyFiles));
                 }
 
-                using (var sshClient = new Renci.SshNet.SshClient(new Renci.SshNet.ConnectionInfo(ipAddress, sshPort, sshUser,authMethods.ToArray())))
+                using (var sshClient = new SshClient(new ConnectionInfo(ipAddress, sshPort, sshUser,authMethods.ToArray())))
                 {
                     sshClient.KeepAliveInterval = new TimeSpan(0, 0, keepAliveIntervalSeconds);
                     sshClient.Connect();
@@ -622,12 +622,10 @@ namespace ProductionTool
                     // response headers; returns null on any failure.
                     var reader = new StreamReader(response.GetResponseStream(), encoding);
 
-                    string orig = reader.ReadToEnd();
+                    myResponse = reader.ReadToEnd();
 
                     reader.Close();
                     response.Close();
-
-                    myResponse = orig;
                 }
             }
             catch (Exception ex)

@@ -262,7 +262,6 @@ namespace ProductionTool
             }
             return false;
         }
-
+        #endregion
     }
-    #endregion
 }

@@ -38,7 +38,7 @@ namespace ProductionTool
             {
                 // Text that is not a valid Int32, such as "abc" or "3000000000", falls back to
                 // defaultValue.
-                res = Convert.ToInt32(element.Attribute(name).Value); ;
+                res = Convert.ToInt32(element.Attribute(name).Value);
             }
             catch (Exception exp) { }
 
