@@ -82,17 +82,17 @@ namespace ProductionTool
         public Task<bool> RunDownload()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
-            string dir2 = "";
+            string systemDir = "";
             if (onUi(() => chkSystem.Checked))
             {
-                dir2 = dir + @"/system";
-                if (!Directory.Exists(dir2)) { Directory.CreateDirectory(dir2); };
+                systemDir = dir + @"/system";
+                if (!Directory.Exists(systemDir)) { Directory.CreateDirectory(systemDir); };
 
                 addTextLog("Download latest System update ...");
                 string tmpUrl = onUi(() => txtSystemUrl.Text);
                 if (!tmpUrl.EndsWith("/")) { tmpUrl += "/"; };
                 tmpUrl = tmpUrl + "update.zip";
-                string tmpPath = dir2 + @"/update.zip";
+                string tmpPath = systemDir + @"/update.zip";
                 CommUtils.DownloadFile(tmpUrl, tmpPath, onUi(() => txtProxy.Text));
 
                 if (File.Exists(tmpPath))
@@ -144,11 +144,11 @@ namespace ProductionTool
             try
             {
                 string dir = AppDomain.CurrentDomain.BaseDirectory + "Temp";
-                string dir2 = "";
+                string systemDir = "";
                 if (onUi(() => chkSystem.Checked))
                 {
-                    dir2 = dir + @"/system";
-                    string tmpPath = dir2 + @"/update.zip";
+                    systemDir = dir + @"/system";
+                    string tmpPath = systemDir + @"/update.zip";
 
                     if (File.Exists(tmpPath))
                     {
@@ -175,8 +175,8 @@ namespace ProductionTool
                         supervConfig = supervConfig + "environment=ASPNETCORE__ENVIRONMENT=Production" + Environment.NewLine;
                         supervConfig = supervConfig + "stopsignal=INT" + Environment.NewLine;
 
-                        File.WriteAllText(dir2 + @"/pinApps-System.conf", supervConfig);
-                        CommUtils.SftpUploadFile(ipAddress, dir2 + @"/pinApps-System.conf", "/var/tmp/pinApps-System.conf");
+                        File.WriteAllText(systemDir + @"/pinApps-System.conf", supervConfig);
+                        CommUtils.SftpUploadFile(ipAddress, systemDir + @"/pinApps-System.conf", "/var/tmp/pinApps-System.conf");
                         CommUtils.RunSshCommand(ipAddress, CommUtils.sshPass, "sudo cp /var/tmp/pinApps-System.conf /etc/supervisor/conf.d/pinApps-System.conf");
                         CommUtils.RunSshCommand(ipAddress, CommUtils.sshPass, "sudo chmod +x /usr/local/pinApps/system/Solberix.Application.Web.pinApps.System");
 
@@ -375,10 +375,10 @@ namespace ProductionTool
         {
             if (txtIP.Text != "")
             {
-                string Item = txtIP.Text;
-                if (!lstIP.Items.Contains(Item))
+                string item = txtIP.Text;
+                if (!lstIP.Items.Contains(item))
                 {
-                    lstIP.Items.Add(Item);
+                    lstIP.Items.Add(item);
                 }
                 else
                 {
