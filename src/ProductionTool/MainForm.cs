@@ -119,13 +119,13 @@ namespace ProductionTool
 
                 CommUtils.DownloadFile(tmpUrl, tmpPath, onUi(() => txtProxy.Text));
 
-                string tmpUrl2 = baseUrl + "Remote.tar";
-                string tmpPath2 = dir + @"/Remote.tar";
+                string tarUrl = baseUrl + "Remote.tar";
+                string tarPath = dir + @"/Remote.tar";
 
-                CommUtils.DownloadFile(tmpUrl2, tmpPath2, onUi(() => txtProxy.Text));
+                CommUtils.DownloadFile(tarUrl, tarPath, onUi(() => txtProxy.Text));
 
 
-                if (File.Exists(tmpPath) && File.Exists(tmpPath2))
+                if (File.Exists(tmpPath) && File.Exists(tarPath))
                 {
                     addTextLog("Remote update downloaded...");
                 }
@@ -189,13 +189,13 @@ namespace ProductionTool
                 if (onUi(() => chkRemote.Checked))
                 {
                     string tmpPath = dir + @"/appstore.xml";
-                    string tmpPath2 = dir + @"/Remote.tar";
-                    if (File.Exists(tmpPath2))
+                    string tarPath = dir + @"/Remote.tar";
+                    if (File.Exists(tarPath))
                     {
                         addTextLog("Upload Remote update " + ipAddress + "...");
                         var response = CommUtils.RunSshCommand(ipAddress, CommUtils.sshPass, "docker inspect pinnetremote");
                         CommUtils.SftpUploadFile(ipAddress, tmpPath, "/usr/local/pinOS/Boot/appstore.xml");
-                        CommUtils.SftpUploadFile(ipAddress, tmpPath2, "/usr/local/pinOS/Boot/Remote.tar");
+                        CommUtils.SftpUploadFile(ipAddress, tarPath, "/usr/local/pinOS/Boot/Remote.tar");
 
                         addTextLog("Remote can now be installed in SYSTEM with store url <ip> or <domain> !");
                     }
