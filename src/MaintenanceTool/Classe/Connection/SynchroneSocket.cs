@@ -23,7 +23,7 @@ namespace MaintenanceTool.Classe.Connection
         private Socket socket;
         private int receiveTimeout;
         private Stopwatch stopwatch;
-        private byte[] byteSend;
+        private byte[] expectedReply;
         private int baudrate;
         private Stopwatch limitFrame = new Stopwatch();
         /// <summary>
@@ -103,7 +103,6 @@ namespace MaintenanceTool.Classe.Connection
 
         public bool StartClient()
         {
-            byte[] bytes = new byte[1024];
             try
             {
                 IPEndPoint remoteEP = new IPEndPoint(ip, port);
@@ -148,9 +147,8 @@ namespace MaintenanceTool.Classe.Connection
 
         public bool IsConnected()
         {
-            // Same as socket != null && socket.Connected; Connected only reflects the last socket
-            // operation.
-            return !(((this.socket != null) && this.socket.Connected) == false);
+            // Connected only reflects the last socket operation.
+            return this.socket != null && this.socket.Connected;
         }
 
         /// <summary>
@@ -175,7 +173,7 @@ namespace MaintenanceTool.Classe.Connection
                 int bytesSend = socket.Send(msg);
 
                 // IgnoreFrame checks replies against this prefix.
-                byteSend = toReceive;
+                expectedReply = toReceive;
 
                 WritePacket(BytesToString(msg, bytesSend), "SEND: ");
 
@@ -191,9 +189,7 @@ namespace MaintenanceTool.Classe.Connection
             {
                 int bytesSend = socket.Send(msg);
 
-                byteSend = new byte[3];
-
-                byteSend = toReceive;
+                expectedReply = toReceive;
 
                 WritePacket(BytesToString(msg, bytesSend), "SEND: ");
 
@@ -237,10 +233,10 @@ namespace MaintenanceTool.Classe.Connection
 
         public bool IgnoreFrame(byte[] frame)
         {
-            // A frame shorter than byteSend throws here, and ReceiveString then returns null.
-            for (int i = 0; i < byteSend.Length; i++)
+            // A frame shorter than expectedReply throws here, and ReceiveString then returns null.
+            for (int i = 0; i < expectedReply.Length; i++)
             {
-                if (frame[i] != byteSend[i])
+                if (frame[i] != expectedReply[i])
                 {
                     return true;
                 }
@@ -294,9 +290,7 @@ namespace MaintenanceTool.Classe.Connection
                     {
                         if ((i - 1) >= 0 && bytes[i - 1].ToString("X") == "AA")
                         {
-                            int not = ~bytes[i];
-
-                            result.Add((byte)not);
+                            result.Add((byte)~bytes[i]);
                         }
                         else
                         {
