@@ -116,21 +116,21 @@ namespace MaintenanceTool
 
         private void comboBox_Connection_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int[] numArray = new int[] { 500, 0x3e8 };
-            this.numericUpDown_packetTimeout.Value = numArray[this.comboBox_Connection.SelectedIndex];
+            int[] timeouts = new int[] { 500, 1000 };
+            this.numericUpDown_packetTimeout.Value = timeouts[this.comboBox_Connection.SelectedIndex];
         }
 
         private void comboBox_Speed_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int[] numArray = new int[] { 0x32, 100, 200 };
-            int[] numArray2 = new int[] { 10, 30, 50 };
-            this.concentratorPacket.Value = numArray[this.comboBox_Speed.SelectedIndex];
-            this.sensorPacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
-            this.blePacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
-            this.vmsPacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
-            this.vmssortiePacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
-            this.zalnorioPacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
-            this.fcsensorPacket.Value = numArray2[this.comboBox_Speed.SelectedIndex];
+            int[] concentratorPackets = new int[] { 50, 100, 200 };
+            int[] devicePackets = new int[] { 10, 30, 50 };
+            this.concentratorPacket.Value = concentratorPackets[this.comboBox_Speed.SelectedIndex];
+            this.sensorPacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
+            this.blePacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
+            this.vmsPacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
+            this.vmssortiePacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
+            this.zalnorioPacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
+            this.fcsensorPacket.Value = devicePackets[this.comboBox_Speed.SelectedIndex];
         }
 
         private void textBox_IP_Filter(object sender, KeyPressEventArgs e)
@@ -149,7 +149,7 @@ namespace MaintenanceTool
             if (version == null)
             {
                 SplashScreen.UpdateAction("No internet connectivity...");
-                Thread.Sleep(0xbb8);
+                Thread.Sleep(3000);
                 SplashScreen.CloseForm();
                 return true;
             }
@@ -172,17 +172,17 @@ namespace MaintenanceTool
 
         private void Download()
         {
-            string str = string.Empty;
+            string script = string.Empty;
             string path = Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", string.Empty).Replace("/", @"\");
-            str = str + "@ECHO OFF" + Environment.NewLine;
-            str = str + "ping 127.0.0.1 > nul" + Environment.NewLine;
-            str = str + "echo j | del /F ";
-            str = str + path + Environment.NewLine;
-            str = str + @"SET ""FILENAME=%~dp0\MaintenanceTool.exe""" + Environment.NewLine;
-            str = str + "bitsadmin.exe /transfer \"MaintenanceTool\" https://updates.example/MaintenanceTool/MaintenanceTool.exe \"%FILENAME%\"" + Environment.NewLine;
-            str = str + "start MaintenanceTool.exe" + Environment.NewLine;
-            str = str + "echo j | del deleteMyProgram.bat" + Environment.NewLine;
-            File.WriteAllText("deleteMyProgram.bat", str);
+            script = script + "@ECHO OFF" + Environment.NewLine;
+            script = script + "ping 127.0.0.1 > nul" + Environment.NewLine;
+            script = script + "echo j | del /F ";
+            script = script + path + Environment.NewLine;
+            script = script + @"SET ""FILENAME=%~dp0\MaintenanceTool.exe""" + Environment.NewLine;
+            script = script + "bitsadmin.exe /transfer \"MaintenanceTool\" https://updates.example/MaintenanceTool/MaintenanceTool.exe \"%FILENAME%\"" + Environment.NewLine;
+            script = script + "start MaintenanceTool.exe" + Environment.NewLine;
+            script = script + "echo j | del deleteMyProgram.bat" + Environment.NewLine;
+            File.WriteAllText("deleteMyProgram.bat", script);
             new Process { StartInfo = { CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden, FileName = "deleteMyProgram.bat" } }.Start();
         }
 
@@ -209,16 +209,16 @@ namespace MaintenanceTool
             sftpClient.Connect();
             for (int i = 0; i < 60; i++)
             {
-                DateTime time = DateTime.Now.AddDays((double)-i);
-                string str = time.Year.ToString("D4") + "-" + time.Month.ToString("D2") + "-" + time.Day.ToString("D2") + ".txt";
-                string str2 = "Excepts " + str;
-                string localPath = "/home/master/master2pc/Logs/" + str2;
-                SplashScreen.UpdateAction("Downloading logs: " + str2);
-                sftpClient.DownloadFile(localPath, path, "/Logs/" + str2);
-                str2 = "Logs " + str;
-                localPath = "/home/master/master2pc/Logs/" + str2;
-                SplashScreen.UpdateAction("Downloading logs: " + str2);
-                sftpClient.DownloadFile(localPath, path, "/Logs/" + str2);
+                DateTime time = DateTime.Now.AddDays(-i);
+                string dayFile = time.Year.ToString("D4") + "-" + time.Month.ToString("D2") + "-" + time.Day.ToString("D2") + ".txt";
+                string fileName = "Excepts " + dayFile;
+                string remotePath = "/home/master/master2pc/Logs/" + fileName;
+                SplashScreen.UpdateAction("Downloading logs: " + fileName);
+                sftpClient.DownloadFile(remotePath, path, "/Logs/" + fileName);
+                fileName = "Logs " + dayFile;
+                remotePath = "/home/master/master2pc/Logs/" + fileName;
+                SplashScreen.UpdateAction("Downloading logs: " + fileName);
+                sftpClient.DownloadFile(remotePath, path, "/Logs/" + fileName);
             }
             sftpClient.Close();
         }
@@ -280,10 +280,10 @@ namespace MaintenanceTool
 
         private string GetVersion()
         {
-            string str2;
+            string version;
             try
             {
-                str2 = Regex.Replace(new WebClient().DownloadString("https://updates.example/MaintenanceTool/version"), @"\t|\n|\r", "");
+                version = Regex.Replace(new WebClient().DownloadString("https://updates.example/MaintenanceTool/version"), @"\t|\n|\r", "");
             }
             catch (WebException)
             {
@@ -293,7 +293,7 @@ namespace MaintenanceTool
             {
                 return null;
             }
-            return str2;
+            return version;
         }
 
         protected override void Dispose(bool disposing)
@@ -1149,7 +1149,7 @@ namespace MaintenanceTool
                             Save.SavePlanes(parking, this.mysql, savePath);
                             this.DownloadLogFile(savePath, client);
                             SplashScreen.UpdateAction("Starting ...");
-                            Thread.Sleep(0x7d0);
+                            Thread.Sleep(2000);
                             SplashScreen.CloseForm();
                             new DataForm(this.mysql, parking, this.textBox_scanTcpIP.Text, (int) this.numericUpDown_packetTimeout.Value, savePath, row).ShowDialog();
                             this.runningScan.Remove(item);
