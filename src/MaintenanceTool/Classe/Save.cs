@@ -57,7 +57,7 @@ namespace MaintenanceTool.Classe
         /// </summary>
         public static void SaveSensorJson(Parking parking, string path)
         {
-            string j = path + "/planes";
+            string planesPath = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             foreach (ComLine comLine in parking.comLine)
@@ -98,7 +98,7 @@ namespace MaintenanceTool.Classe
             if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "/sensors.json", FileMode.Create))
+            using (FileStream fs = new FileStream(planesPath + "/sensors.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -108,7 +108,7 @@ namespace MaintenanceTool.Classe
         }
         public static void SaveVmsJson(Parking parking, string path)
         {
-            string j = path + "/planes";
+            string planesPath = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             foreach (ComLine comLine in parking.comLine)
@@ -141,7 +141,7 @@ namespace MaintenanceTool.Classe
             if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "/vms.json", FileMode.Create))
+            using (FileStream fs = new FileStream(planesPath + "/vms.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -156,7 +156,7 @@ namespace MaintenanceTool.Classe
         /// </summary>
         public static void SaveVmsAssignationJson(MySQL mysql, string path)
         {
-            string j = path + "/planes";
+            string planesPath = path + "/planes";
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("[");
             if (mysql.Open() == false)
@@ -189,7 +189,7 @@ namespace MaintenanceTool.Classe
             if (last >= 0) sb.Remove(last + 1, 1);
             sb.AppendLine("]");
 
-            using (FileStream fs = new FileStream(j + "/vmsassignation.json", FileMode.Create))
+            using (FileStream fs = new FileStream(planesPath + "/vmsassignation.json", FileMode.Create))
             {
                 using (StreamWriter w = new StreamWriter(fs, Encoding.UTF8))
                 {
@@ -250,13 +250,13 @@ namespace MaintenanceTool.Classe
                 {
                     // The scale is divided by the zoom factor. For example, a 600-unit-wide
                     // metafile gives a zoom of 2 and a scale of 0.033075.
-                    float r = 0.06615f;
+                    float scale = 0.06615f;
                     float oldWidth = metafile.Width;
-                    float newWidth = (1200 / oldWidth);
-                    r = r / newWidth;
+                    float zoom = (1200 / oldWidth);
+                    scale = scale / zoom;
 
-                    float widthImg = metafile.Width * newWidth;
-                    float heightImg = metafile.Height * newWidth;
+                    float widthImg = metafile.Width * zoom;
+                    float heightImg = metafile.Height * zoom;
 
                     using (Bitmap bitmap = new Bitmap((int)widthImg, (int)heightImg))
                     {
@@ -284,7 +284,7 @@ namespace MaintenanceTool.Classe
                     Planes plane = new Planes();
                     plane.id = int.Parse(reader["id"].ToString());
                     plane.name = reader["Name"].ToString();
-                    plane.scale = r;
+                    plane.scale = scale;
                     parking.planes.Add(plane);
                 }
             }
