@@ -124,11 +124,11 @@ namespace MaintenanceTool.Classe
                     // Reverses the packing done when loading present sensors: 66051 gives master
                     // 1, concentrator (66051 - 65536) / 256 = 2, sensor 66051 - 65536 - 512 = 3.
                     int master = HsOBJECT / 256 / 256;
-                    int concentrator = (HsOBJECT - (int)master * 65536) / 256;
-                    int sensor = HsOBJECT - (int)master * 65536 - (int)concentrator * 256;
+                    int concentrator = (HsOBJECT - master * 65536) / 256;
+                    int sensor = HsOBJECT - master * 65536 - concentrator * 256;
 
-                    DateTime r = (DateTime)(((DateTime)DateTime.Parse(read["HsDATE"].ToString())).Date);
-                    string date = r.Date.Year.ToString("D4") + "-" + r.Date.Month.ToString("D2") + "-" + r.Date.Day.ToString("D2");
+                    DateTime day = DateTime.Parse(read["HsDATE"].ToString()).Date;
+                    string date = day.Date.Year.ToString("D4") + "-" + day.Date.Month.ToString("D2") + "-" + day.Date.Day.ToString("D2");
                     int count = Int32.Parse(read["count"].ToString());
                     int time = Int32.Parse(read["sumTime"].ToString());
 
@@ -248,8 +248,8 @@ namespace MaintenanceTool.Classe
                 if (presentSensor.Exists(x => x.hsobject == HsOBJECT))
                 {
                     int master = HsOBJECT / 256 / 256;
-                    int concentrator = (HsOBJECT - (int)master * 65536) / 256;
-                    int sensor = HsOBJECT - (int)master * 65536 - (int)concentrator * 256;
+                    int concentrator = (HsOBJECT - master * 65536) / 256;
+                    int sensor = HsOBJECT - master * 65536 - concentrator * 256;
                     string date = read["HsDATE"].ToString();
 
                     address = "M" + master + ":C" + concentrator + ":S" + sensor;
@@ -289,8 +289,8 @@ namespace MaintenanceTool.Classe
                     if (presentSensor.Exists(x => x.hsobject == HsOBJECT))
                     {
                         int master = HsOBJECT / 256 / 256;
-                        int concentrator = (HsOBJECT - (int)master * 65536) / 256;
-                        int sensor = HsOBJECT - (int)master * 65536 - (int)concentrator * 256;
+                        int concentrator = (HsOBJECT - master * 65536) / 256;
+                        int sensor = HsOBJECT - master * 65536 - concentrator * 256;
                         string date = read["HsDATE"].ToString();
 
                         address = "M" + master + ":C" + concentrator + ":S" + sensor;
@@ -325,10 +325,10 @@ namespace MaintenanceTool.Classe
         {
             foreach (FreeSensor sensor in sensorList)
             {
-                DateTime r = (DateTime)(((DateTime)DateTime.Parse(sensor.date)).Date);
-                sensor.row.Cells[1].Value = r.Date.Year.ToString("D4") + "-" + r.Date.Month.ToString("D2") + "-" + r.Date.Day.ToString("D2");
+                DateTime day = DateTime.Parse(sensor.date).Date;
+                sensor.row.Cells[1].Value = day.Date.Year.ToString("D4") + "-" + day.Date.Month.ToString("D2") + "-" + day.Date.Day.ToString("D2");
 
-                DateTime hsDate = (DateTime)DateTime.Parse(sensor.date);
+                DateTime hsDate = DateTime.Parse(sensor.date);
                 // The red mark compares the full timestamp with now, while the cell shows only the
                 // date, so a date just over five days back may or may not turn red depending on
                 // the time of day.
@@ -387,10 +387,10 @@ namespace MaintenanceTool.Classe
         {
             foreach (OccupySensor sensor in sensorList)
             {
-                DateTime r = (DateTime)(((DateTime)DateTime.Parse(sensor.date)).Date);
-                sensor.row.Cells[1].Value = r.Date.Year.ToString("D4") + "-" + r.Date.Month.ToString("D2") + "-" + r.Date.Day.ToString("D2");
+                DateTime day = DateTime.Parse(sensor.date).Date;
+                sensor.row.Cells[1].Value = day.Date.Year.ToString("D4") + "-" + day.Date.Month.ToString("D2") + "-" + day.Date.Day.ToString("D2");
 
-                DateTime hsDate = (DateTime)DateTime.Parse(sensor.date);
+                DateTime hsDate = DateTime.Parse(sensor.date);
                 if ((DateTime.Now - hsDate).TotalDays > 5)
                 {
                     sensor.row.Cells[1].Style.BackColor = Color.Red;
@@ -453,7 +453,7 @@ namespace MaintenanceTool.Classe
 
                 int OBJECT = Int32.Parse(read["errOBJECT"].ToString());
                 int master = OBJECT / 256 / 256;
-                int concentrator = (OBJECT - (int)master * 65536) / 256;
+                int concentrator = (OBJECT - master * 65536) / 256;
 
                 DateTime date = DateTime.Parse(read["errDATE"].ToString());
                 string hour = read["errTIME"].ToString();
@@ -488,7 +488,7 @@ namespace MaintenanceTool.Classe
 
                 int OBJECT = Int32.Parse(read["errOBJECT"].ToString());
                 int master = OBJECT / 256 / 256;
-                int concentrator = (OBJECT - (int)master * 65536) / 256;
+                int concentrator = (OBJECT - master * 65536) / 256;
 
                 DateTime date = DateTime.Parse(read["errDATE"].ToString());
                 string hour = read["errTIME"].ToString();
