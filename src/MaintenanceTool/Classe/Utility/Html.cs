@@ -492,7 +492,7 @@ namespace MaintenanceTool.Classe.Utility
                                                             // produce two table rows: 1.2 with 2 and 1.3 with 1.
                                                             // When no row has a usable version, the body stays
                                                             // empty and DataTables shows its emptyTable text.
-                                                            int concentratorVersion = dgv.Rows.Cast<DataGridViewRow>()
+                                                            int versionCount = dgv.Rows.Cast<DataGridViewRow>()
                                                                                                 .Where(r => r != null && r.Cells[1] != null && r.Cells[1].Value != null && r.Cells[1].Value.ToString() == ver)
                                                                                                 .Count();
 
@@ -501,7 +501,7 @@ namespace MaintenanceTool.Classe.Utility
 
                                                             stringBuilder.AppendLine("<tr>");
                                                             stringBuilder.AppendLine("<td class=\"\">" + ver + "</td>");
-                                                            stringBuilder.AppendLine("<td class=\"\">" + concentratorVersion + "</td>");
+                                                            stringBuilder.AppendLine("<td class=\"\">" + versionCount + "</td>");
                                                             stringBuilder.AppendLine("</tr>");
                                                         }
                                                         
