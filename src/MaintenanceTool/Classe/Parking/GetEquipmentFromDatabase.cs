@@ -40,7 +40,7 @@ namespace MaintenanceTool.Classe
                 GetMasterVersion();
 
                 SplashScreen.UpdateAction("Retrieving CONCENTRTOR");
-                GetConcentators(minLine, maxLine, minConcentrator, maxConcentrator);
+                GetConcentrators(minLine, maxLine, minConcentrator, maxConcentrator);
 
                 SplashScreen.UpdateAction("Retrieving SENSOR");
                 GetSensors(minLine, maxLine, minConcentrator, maxConcentrator);
@@ -78,7 +78,7 @@ namespace MaintenanceTool.Classe
             reader.Close();
         }
 
-        public void GetConcentators(int minLine, int maxLine, int minConcentrator, int maxConcentrator)
+        public void GetConcentrators(int minLine, int maxLine, int minConcentrator, int maxConcentrator)
         {
             // The bounds are ints joined straight into the SQL text. Both ends are inclusive.
             string query = "SELECT master, concentrator, PosX, PosY, SizeX, SizeY, Rotation, Level from cfgconcentrators WHERE master >= " + minLine + " and master <= " + maxLine + " AND concentrator >= " + minConcentrator + " and concentrator <= " + maxConcentrator + " ORDER BY master, concentrator ASC";
